@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class GOGManager : MonoBehaviour
+{
+    [SerializeField]
+    private string ClientID;
+
+    [SerializeField]
+    private string ClientSecret;
+}

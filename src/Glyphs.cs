@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Maps an element identifier name to its sprite.
+/// </summary>
+[Serializable]
+public class Glyphs : SerializableDictionary<string, Sprite>
+{
+
+}

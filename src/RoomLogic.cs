@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Base type for room controllers.
+/// </summary>
+public abstract class RoomLogic : MonoBehaviour
+{
+    protected RoomLogic()
+    {
+    }
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public class TargetAriannaEffect : MonoBehaviour
+{
+
+    private Teseo player;
+    private Arianna arianna;
+
+    public void Start()
+    {
+        arianna = GameObject.FindGameObjectWithTag("CompanionAI").GetComponent<Arianna>();
+        player = GameObject.FindGameObjectWithTag("Player").GetComponent<Teseo>();
+        SelectTarget();
+    }
+
+    public void SelectTarget()
+    {
+        EffectSettings effectSettings = GetComponent<EffectSettings>();
+        // The target falls back to the player when Arianna's object is not available.
+        if(arianna.gameObject != null)
+        {
+            effectSettings.Target = arianna.gameObject;
+        }
+        else
+        {
+            effectSettings.Target = player.gameObject;
+        }
+    }
+}

@@ -1,0 +1,115 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// Plays a clip on one randomly picked Animation when a tagged collider enters or stays. After
+/// delayBeforeEnd it plays the end clip.
+/// </summary>
+public class TriggerAutoAnimation : MonoBehaviour 
+{
+    public Animation[] animationComponent;
+    public string animationClipName;
+    public string animationClipNameEnd;
+    public float delayBeforeStart = 0.0f;
+    public float delayBeforeEnd = 0.0f;
+    public float randomDelay = 0.0f;
+
+    public AudioClip activate;
+    public TagsCollection tags;
+	bool isPlaying = false;
+    private int rndOrder;
+	AudioSource audioSource;
+
+	public float speed = 0.0f;
+
+    // Use this for initialization
+    void Start () 
+    {
+		isPlaying = false;
+		audioSource = GetComponent<AudioSource>();
+		calculateSpeedAnimation();
+	}
+
+	void calculateSpeedAnimation()
+	{
+		for (int index = 0; index < animationComponent.Length; index ++)
+		{
+			if (speed > 0)
+			{
+				// A speed of zero or less keeps each clip's own speed.
+				animationComponent[index][animationClipName].speed = speed;
+			}
+		}
+	}
+
+    int randomOrder()
+    {
+        // The int overload of Random.Range excludes its upper bound, so the pick is limited to
+        // indices 1 to Length-2. The first and last entries are never chosen. With fewer than
+        // three entries the result is always 1.
+        rndOrder = Random.Range(1, animationComponent.Length - 1);
+        return rndOrder;
+    }
+
+    // when an object enter in the collider start the animation
+    void OnTriggerEnter(Collider other)
+    {
+        if (!isActiveAndEnabled)
+            return;	
+		
+		if (tags.IsTagInList(other.gameObject))
+        {
+            int index;
+            do
+            {
+                // This loops until it finds an entry that is not playing the clip. It repeats on
+                // the same frame, so the whole pool must not be busy at once.
+                index = randomOrder();
+            }
+            while (animationComponent[index].IsPlaying(animationClipName));
+
+            StartCoroutine(playAnimation(index));
+        }
+    }
+
+	void OnTriggerStay (Collider other)  
+	{
+		// OnTriggerStay starts a new animation only when none is running. OnTriggerEnter has no
+		// such check.
+		if (!isPlaying)
+		{
+			if (!isActiveAndEnabled)
+				return;
+			
+			if (tags.IsTagInList(other.gameObject))
+			{
+				int index;
+				do
+				{
+					index = randomOrder();
+				}
+				while (animationComponent[index].IsPlaying(animationClipName));
+				
+				StartCoroutine(playAnimation(index));
+			}
+		}
+	}
+
+    IEnumerator playAnimation(int item)
+    {		
+		
+		// The flag is shared by all entries, so overlapping coroutines clear it as soon as the
+		// first one ends.
+		isPlaying = true;
+
+        yield return new WaitForSeconds(delayBeforeStart);
+        audioSource.PlayOneShot(activate);
+        animationComponent[item].Play(animationClipName);
+
+
+		yield return new WaitForSeconds(delayBeforeEnd);
+        animationComponent[item].Play(animationClipNameEnd);
+
+		isPlaying = false;
+    }
+}
