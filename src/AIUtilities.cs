@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.AI;
-using Invector.vMelee;
 
 
 /// <summary>

@@ -256,7 +256,7 @@ public abstract class AgentAI : vCharacter {
     }
 
     protected void InitHpAndDamage() {
-        if (GameService.GameMode == GameMode.NIGHTMARE) {
+        if (GameService.GameMode == GameConstants.NIGHTMARE_MODE) {
             // Health is scaled before ResetVars copies it into currentHealth. Example: 150 × 3
             // gives 450.
             maxHealth = Mathf.FloorToInt(maxHealth * NightmareHpMultiplier);
@@ -270,7 +270,7 @@ public abstract class AgentAI : vCharacter {
         meleeManager.hitProperties.hitDamageTags.Add("Player");
         meleeManager.hitProperties.hitDamageTags.Add("CompanionAI");
 
-        if (GameService.GameMode == GameMode.NIGHTMARE) {
+        if (GameService.GameMode == GameConstants.NIGHTMARE_MODE) {
             meleeManager.attackBoost = NightmareDmgMult;
         }
     }
@@ -748,7 +748,7 @@ public abstract class AgentAI : vCharacter {
         vCollectableMelee weapon = meleeManager.LeftHandWeapon;
         float stamina = 0.0f;
         float cooldown = 0.0f;
-        AIUtilities.ComputeAttackStaminaAndRecoveryCost(meleeManager, attackParams.strongAttack, out stamina, out cooldown);
+        AIUtilities.ComputeAttackStaminaAndRecoveryCost(meleeManager, attackParams.strongAttack, ref stamina, ref cooldown);
         ReduceStamina(stamina, false);
         // The recovery delay is rounded up to whole units. Example: 1.2 becomes 2.
         staminaRecoveryDelay = Mathf.Ceil(cooldown);

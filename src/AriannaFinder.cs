@@ -2,9 +2,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.AI;
 
-using DigitalOpus.MB.Core;
 using System.Collections.Generic;
-using Invector.vCharacterController.AI;
 
 /// <summary>
 /// Shows a particle line along a NavMesh path to her or to the nearest HpSource. Uses a single

@@ -6,7 +6,7 @@ public class AriannaNotKidnapping : InteractableCondition
 	public override bool CheckCondition (Interactable interactable)
 	{
 		if(Arianna.current != null)
-			return Arianna.current.kidnapState == Arianna.PlayerKidnapState.None;
+			return Arianna.current.kidnapState == Arianna.NOTKIDNAPPED;
 		
 		return false;
 		

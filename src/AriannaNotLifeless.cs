@@ -10,7 +10,7 @@ public class AriannaNotLifeless : InteractableCondition
 	{
         if (Arianna.current != null)
         {
-            var result = (!Arianna.current.lifeless && Arianna.current.kidnapState == Arianna.PlayerKidnapState.None);
+            var result = (!Arianna.current.lifeless && Arianna.current.kidnapState == Arianna.NOTKIDNAPPED);
 
             return result ^ InvertCondition;
         }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RpTseo.Core;
 
 /// <summary>
 /// Her voice clips. Moaning, breath and scream clips share spatialSource, and soundType records

@@ -1,4 +1,3 @@
-using RpTseo.Arianna;
 using UnityEngine;
 
 /// <summary>

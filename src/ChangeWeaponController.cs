@@ -215,7 +215,7 @@ public class ChangeWeaponController : HUDControllerBase
         UIWeaponSlot[] slots;
 
         switch (slotType) {
-            case UIWeaponSlot.SlotType.Hands: slots = handSlots; break;
+            case UIWeaponSlot.SlotType.Hand: slots = handSlots; break;
             case UIWeaponSlot.SlotType.Back: slots = backSlots; break;
             default: slots = groundSlots; break;
         }
@@ -425,8 +425,8 @@ public class ChangeWeaponController : HUDControllerBase
                 AssignItemToGround(currentSelectedSlot, selectedSlot);
             } else if (selectedSlot.slotType == UIWeaponSlot.SlotType.Ground) {
                 AssignItemToGround(selectedSlot, currentSelectedSlot);
-            } else if (currentSelectedSlot.slotType == UIWeaponSlot.SlotType.Hands) {
-                if (selectedSlot.slotType == UIWeaponSlot.SlotType.Hands) {
+            } else if (currentSelectedSlot.slotType == UIWeaponSlot.SlotType.Hand) {
+                if (selectedSlot.slotType == UIWeaponSlot.SlotType.Hand) {
                     SwapHandEquipment(currentSelectedSlot, selectedSlot);
                 } else {
                     AssignHandToBack(currentSelectedSlot, selectedSlot);
@@ -513,7 +513,7 @@ public class ChangeWeaponController : HUDControllerBase
                 handSlots[1].SetSelectable(false);
                 if(currentSelectedSlot != handSlots[0])
                     handSlots[0].SetSelectable(true);
-            } else if (currentSelectedSlot.slotType == UIWeaponSlot.SlotType.Hands && currentSelectedSlot == handSlots[1]) {
+            } else if (currentSelectedSlot.slotType == UIWeaponSlot.SlotType.Hand && currentSelectedSlot == handSlots[1]) {
                     
                 foreach (UIWeaponSlot slot in groundSlots) {
                     slot.SetSelectable(slot.currentMeleeItem == null || slot.currentMeleeItem.meleeWeapon.weaponClass != vMeleeWeapon.WeaponClass.Shield);
@@ -582,7 +582,7 @@ public class ChangeWeaponController : HUDControllerBase
         // ground, then fills both slots of that group.
         if (groundItem != null &&
             groundItem.meleeWeapon.useTwoHand) {                
-            if (slot.slotType == UIWeaponSlot.SlotType.Hands) {
+            if (slot.slotType == UIWeaponSlot.SlotType.Hand) {
                 DropWeapons(handSlots, groundSlots);
                 AssignWeaponsToBothHand(handSlots, groundItem);
             } else {

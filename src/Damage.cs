@@ -89,7 +89,7 @@ public class Damage
 	/// Rolls the percent chance first, then gives the target a second roll to resist with its
 	/// immunity.
 	/// </summary>
-	public static bool TriggerSpecial(int probability, int immunity)
+	public static bool TriggerSpecial(int probability, int immunity = 0)
 	{
 		if (probability <= 0)
 		{

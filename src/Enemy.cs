@@ -1,8 +1,5 @@
 using UnityEngine;
 using UnityEngine.AI;
-using Core;
-using Invector.vItemManager;
-using Unity.Jobs;
 
 
 public class Enemy : AgentAI, IRespawnHandler, IHitHandler, AILoadBalanced
@@ -653,7 +650,7 @@ public class Enemy : AgentAI, IRespawnHandler, IHitHandler, AILoadBalanced
         else if(!(damage.fromTrap | damage.fromSpell)) 
         {
             // Kills from traps and spells are not counted in the stats.
-            GameStats.Inc(GameStat.KILLED_ENEMEIS, 1);
+            GameStats.Inc(GameStats.KILLS, 1);
         }
 
         // cancel the attack

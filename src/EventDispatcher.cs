@@ -56,6 +56,7 @@ public class EventDispatcher : MonoBehaviour
 		m_events.Add(OpenInventory);
 		m_events.Add(ChangedWeapon);
 		m_events.Add(PlayerDeath);
+		m_events.Add(AriannaDead);
 		m_events.Add(AriannaJailed);
 		m_events.Add(AriannaFree);
 		m_events.Add(Respawn);

@@ -53,7 +53,7 @@ public class FirstSceneController : MonoBehaviour
             loadingCanvasGroup.gameObject.SetActive(false);
         }
 
-        if (GameService.saveManager.result == SaveManager.OperationResult.Success)
+        if (GameService.saveManager.result == SaveManager.EResult.None)
         {
             
             LoadMainMenu();

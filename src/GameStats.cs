@@ -15,6 +15,11 @@ public class GameStats
     public const int KILLEDBY_SPELL = 7;
     public const int SECONDS_HAND_BY_HAND = 8;
 
+    public static class StatType
+    {
+        public const int Death = DEADS, TrapDeath = KILLEDBY_TRAP, SpellDeath = KILLEDBY_SPELL, NormalDeath = KILLEDBY_ENEMY, Dash = DASH, Roll = ROLLS, Handbyhand = SECONDS_HAND_BY_HAND;
+    }
+
     static GameStats()
     {
         // SECONDS_HAND_BY_HAND is float-only; reading it with Get, or any unlisted key, throws

@@ -1,7 +1,4 @@
 using UnityEngine;
-using RpTseo;
-using RpTseo.Core;
-using RpTseo.Arianna;
 
 /// <summary>
 /// State held while she is being kidnapped; player input is off for its whole span.

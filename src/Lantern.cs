@@ -1,9 +1,7 @@
 using UnityEngine;
-using Invector.vEventSystems;
 using Slate;
 using Invector;
 using VLB;
-using Invector.Controller;
 
 /// <summary>
 /// Oil ranges from 0 to oilCapacity and is full after Awake.

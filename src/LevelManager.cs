@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Rewired;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UI;
 
 /// <summary>
 /// Drives level start, save and load of level state, checkpoints, respawn after death and tutorial
@@ -236,9 +235,9 @@ public class LevelManager : GameController
 	{
 		player.ResetOnSave();
 		// Jailed and lifeless states take priority over a pending companion respawn.
-		if (runtimeData.AriannaState == AriannaSaveState.InJail)
+		if (runtimeData.AriannaState == GameConstants.ARIANNA_JAILED)
 			player.companion.SetInJail(null);
-		else if (runtimeData.AriannaState == AriannaSaveState.Lifeless)
+		else if (runtimeData.AriannaState == GameConstants.ARIANNA_LIFELESS)
 			player.companion.lifeless = true;
 		else if (runtimeData.RespawnArianna)
 		{

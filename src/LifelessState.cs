@@ -1,7 +1,4 @@
 using UnityEngine;
-using RpTseo;
-using RpTseo.Core;
-using RpTseo.Arianna;
 
 /// <summary>
 /// State while she lies lifeless; the timer running out calls OnDead.

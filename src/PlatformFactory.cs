@@ -1,16 +1,21 @@
 public static class PlatformFactory
 {
     /// <summary>
-    /// Always returns the Steam providers; the null ones are not chosen here.
+    /// The Steam providers while Steam is running; the null ones otherwise.
     /// </summary>
     public static ITrophyProvider CreateTrophyProvider()
     {
-        return new SteamManager.TrophyProvider();
+        return SteamRunning() ? (ITrophyProvider)new SteamManager.TrophyProvider() : new NullTrophyProvider();
     }
 
     public static IStatProvider CreateStatsProvider()
     {
-        return new SteamManager.StatProvider();
+        return SteamRunning() ? (IStatProvider)new SteamManager.StatProvider() : new NullStatProviderImpl();
+    }
+
+    static bool SteamRunning()
+    {
+        return UnityEngine.Object.FindObjectOfType<SteamManager>() != null && SteamManager.Initialized;
     }
 
 }

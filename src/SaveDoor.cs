@@ -1,5 +1,4 @@
 using UnityEngine;
-using Arbor;
 
 /// <summary>
 /// Saves a door as inactive, open or closed.

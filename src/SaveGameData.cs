@@ -693,7 +693,7 @@ public class SaveGameData : IDisposable
         /// <summary>
         /// write the data to json
         /// </summary>
-        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        public override void WriteJson(JsonWriter writer, object value, Newtonsoft.Json.JsonSerializer serializer)
         {
             var gameData = value as SaveGameData;
             // Only the inner dictionary is written, so the JSON is a flat object of keys and
@@ -704,7 +704,7 @@ public class SaveGameData : IDisposable
         /// <summary>
         /// read save json to SaveGameData
         /// </summary>
-        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, Newtonsoft.Json.JsonSerializer serializer)
         {
             // Numbers come back as the JSON reader's own types, such as long and double, so the
             // typed getters rely on ChangeType rather than a cast.

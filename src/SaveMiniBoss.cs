@@ -1,5 +1,4 @@
 using UnityEngine;
-using Arbor;
 using UnityEngine.Events;
 
 /// <summary>

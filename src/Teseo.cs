@@ -1614,7 +1614,7 @@ public class Teseo : vThirdPersonAnimator, IHitHandler
          if (l == null)
             return;
          
-         if (l.exitType == LadderAction.ExitType.Down )
+         if (l.exitType == LadderAction.ExitType.FromBottom )
          {
             if (playerInput.TriggerDown(i.action) || speed < -0.05f)
             {

@@ -35,10 +35,10 @@ public class UIIntro : MonoBehaviour {
         SaveDataContext context = GameService.saveManager.context;
         // Clears FirstPlaying so this intro is not treated as a first run again.
         context.gameData.SetBool("FirstPlaying", false);
-        if (GameService.GameMode == GameMode.Normal) {
+        if (GameService.GameMode == GameConstants.NORMAL_MODE) {
             LoadingManager.LoadLevel(3, false);
         }
-        else if (GameService.GameMode == GameMode.Nightmare) {
+        else if (GameService.GameMode == GameConstants.NIGHTMARE_MODE) {
             LoadingManager.LoadLevel(7, false);
 		}
 		else {

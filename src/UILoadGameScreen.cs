@@ -17,7 +17,7 @@ public class UILoadGameScreen : UIMenuScreen, ISaveSlotSelectHandler
 
         for (int i = 0; i < 3; i++)
         {
-            SaveSlotData data = saveManager.GetSlotData(i);
+            GameDataSlot data = saveManager.GetSlotData(i);
             slots[i].Bind(data);
             slots[i].interactable = saveManager.HasDataInSlot(i);
         }

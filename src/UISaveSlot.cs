@@ -133,7 +133,7 @@ public class UISaveSlot : Selectable, ISubmitHandler {
     }
 
 	private void FillSlotInfo(GameDataSlot slot) {
-		if (slot.gameMode == GameMode.Normal) {
+		if (slot.gameMode == GameConstants.NORMAL_MODE) {
 			mode.text = Localizations.GetText("#MODE_NORMAL");
             // An empty checkpoint falls back to the DEFAULT image inside the folder for the slot's
             // game mode.

@@ -1,8 +1,5 @@
 using UnityEngine;
 using System;
-using RpTseo;
-using RpTseo.Core;
-using RpTseo.Arianna;
 
 /// <summary>
 /// Idle state that walks to the nearest campfire, sits, and gets up when the player comes within

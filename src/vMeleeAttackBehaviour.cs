@@ -1,6 +1,5 @@
 using UnityEngine;
 using Invector;
-using Invector.CharacterController;
 
 public class vMeleeAttackBehaviour : StateMachineBehaviour
 {

@@ -359,7 +359,7 @@ namespace AI
 
         public override AIAction OnUpdate(AIBehavior behavior, float deltaTime)
         {
-            vCharacter player = behavior.context.agentAI.GetTargetCharacter();
+            Invector.vCharacter player = behavior.context.agentAI.GetTargetCharacter();
             AgentAI npc = behavior.context.agentAI;
 
             // Losing sight of the target ends the counter as expired.

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Fills a caller-owned plane array with a camera's frustum planes.
+/// </summary>
+public static class GeometryUtilityUser
+{
+    public static void CalculateFrustumPlanes(Camera camera, ref Plane[] planes)
+    {
+        if (planes == null || planes.Length != 6)
+        {
+            planes = new Plane[6];
+        }
+        GeometryUtility.CalculateFrustumPlanes(camera, planes);
+    }
+}

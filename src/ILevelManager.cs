@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the object that runs a level.
+/// </summary>
+public interface ILevelManager
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Told when the language changes.
+/// </summary>
+public interface ILocalizationListener
+{
+    void OnLanguageChanged();
+}

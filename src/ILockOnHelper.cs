@@ -1,0 +1,7 @@
+/// <summary>
+/// Aiming helper that can lock on to a target.
+/// </summary>
+public interface ILockOnHelper
+{
+    void ResetLockOn();
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// The three keys of the game.
+/// </summary>
+public enum KeysType
+{
+    Diamond,
+    Polygon,
+    Square
+}

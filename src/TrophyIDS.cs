@@ -1,0 +1,29 @@
+/// <summary>
+/// Trophies; each value indexes TrophyCollection.trophies.
+/// </summary>
+public enum TrophyIDS
+{
+    ONE_TIME_DEAD,
+    ONE_TIME_SAVE,
+    ONE_TIME_BONFIRE,
+    ONE_TIME_SUNRAY,
+    ONE_TIME_FREEJAIL,
+    PROG_ALL_POWERS,
+    PROG_ALL_ECHOES,
+    PROG_ALL_FRAGS,
+    PROG_ALL_BOOKS,
+    PROG_ALL_NPC,
+    PROG_ALL_SECRETS_AREA,
+    PROG_ALL_KEYS,
+    KILL_BOSS_CEMETERY,
+    KILL_BOSS_ACQUA,
+    KILL_BOSS_FUOCO,
+    KILL_BOSS_ELECTRICITY,
+    KILL_THE_KING,
+    KILL_ALL_GIANTS,
+    KILL_FINAL_BOSS,
+    COMPLETE_NORMAL,
+    COMPLETE_BAD,
+    COMPLETE_FULL,
+    COMPLETE_NIGHTMARE
+}
