@@ -46,7 +46,8 @@ public abstract class AbstractTrap : MonoBehaviour
     }
 
     /// <summary>
-    /// The damage value is cut to an int, so 2.9 becomes 2. The handler must implement IHitHandler.
+    /// The damage value is cut to an int, so 2.9 becomes 2. A handler that is no IHitHandler (a
+    /// dementor) takes no damage.
     /// </summary>
     public void InflictDamage(float value, vCharacter handler, Vector3 hitPosition, int hitDirection = -1)
     {
@@ -63,6 +64,7 @@ public abstract class AbstractTrap : MonoBehaviour
         enabled = !triggerOnce;
 
         IHitHandler handlerRef = handler as IHitHandler;
-        handlerRef.TakeDamage(damage);
+        if (handlerRef != null)
+            handlerRef.TakeDamage(damage);
     }
 }

@@ -170,12 +170,8 @@ public class AIDirector : MonoBehaviour
 
   public static void UnRegisterEnemies(List<Enemy> enemyList)
   {
-    instance.enemies.Clear();
-    instance.moveToFar.Clear();
-    instance.moveToNear.Clear();
-    instance.farEnemies.Clear();
-    instance.nearEnemies.Clear();
-    instance.updateThisFrame.Clear();
+    instance.enemies.RemoveAll(enemyList.Contains);
+    instance.RescheduleAI();
   }
 
   /// <summary>

@@ -776,7 +776,10 @@ public class Arianna : vCharacter, IHitHandler
         Revive();
         respawnPoint = null;
         dementorsCircle.Reset();
+        // Leaving the jail state forgets the jail, so it is kept across the re-entry.
+        Transform jail = currentJail;
         SetState(AriannaState.Jail);
+        currentJail = jail;
         UpdateStateMachineTransitions();
     }
     public void LifelessRespawn(Vector3 position, Quaternion rotation)

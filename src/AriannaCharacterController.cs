@@ -74,6 +74,7 @@ public class AriannaCharacterController : vCharacter
 
   void UpdateActionsFlags()
   {
+    baseLayerInfo = animator.GetCurrentAnimatorStateInfo(0);
     // Set when the base layer is in, or transitioning into, a tagged state; cleared when it leaves
     // the tag or transitions out of it.
     if (customAction == 0)

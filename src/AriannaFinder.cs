@@ -138,15 +138,17 @@ public class AriannaFinder : MonoBehaviour
             dbg.LogError("Unable to find point on navMesh");
         }
 
-        // Lifts every corner by yOffset so the line floats above the ground.
-        for(int i = 0;i < path.corners.Length; i++)
+        // Lifts every corner by yOffset so the line floats above the ground. corners is a copy,
+        // so the lifted copy is the one passed on.
+        Vector3[] corners = path.corners;
+        for(int i = 0;i < corners.Length; i++)
         {
-            Vector3 p = path.corners[i];
+            Vector3 p = corners[i];
             p.y += yOffset;
-            path.corners[i] = p;
+            corners[i] = p;
         }
 
-        lineEmitter.UpdateLine(path.corners, pathLen);
+        lineEmitter.UpdateLine(corners, pathLen);
     }
 
     public static Transform GetNeareastSunray(Transform other)

@@ -538,6 +538,7 @@ public class AudioManager : MonoBehaviour
             instance.OnAwake(audioTag, parent, position);
             instance.cue            = audioTag;
             instance.clip           = clip;
+            instance.prefab         = null;
             instance.position       = position;
             instance.parent         = parent;
 
@@ -560,7 +561,7 @@ public class AudioManager : MonoBehaviour
         bool willPlay = true;
         if ( audioTag != null )
         {
-            if ( CheckInstanceLimit(audioTag) == true )
+            if ( CheckInstanceLimit(audioTag) == false )
             {
                 return null;
             }
@@ -575,6 +576,9 @@ public class AudioManager : MonoBehaviour
             instance.OnAwake(audioTag, parent, position);
             instance.cue            = audioTag;
             instance.prefab         = prefab;
+            // The sound is the clip of the prefab's own source.
+            AudioSource prefabSource = prefab.GetComponent<AudioSource>();
+            instance.clip           = prefabSource != null ? prefabSource.clip : null;
             instance.position       = position;
             instance.parent         = parent;
 
@@ -612,9 +616,8 @@ public class AudioManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A tag maxInstances of 0 means no limit. A tag first seen is stored with a count of 1.
-    /// Nothing here increments or decrements that count, so later calls compare the stored value
-    /// against the limit.
+    /// A tag maxInstances of 0 means no limit. Otherwise the sounds of the tag not yet returned to
+    /// the pool are counted against the limit.
     /// </summary>
     private bool CheckInstanceLimit( AudioTag cue )
      {
@@ -624,16 +627,10 @@ public class AudioManager : MonoBehaviour
         }
 
         int result = 0;
-        if ( activeInstances.TryGetValue(cue, out result) == false )
+        for ( int i = 0; i < activeSources.Count; i++ )
         {
-            result = 1;
-            activeInstances.Add(cue, result);
-
-            return true;
+            if ( activeSources[i].cue == cue ) result++;
         }
-        else
-        {
-            return (result < cue.maxInstances) ? true : false;
-        }
+        return (result < cue.maxInstances) ? true : false;
     }
 }

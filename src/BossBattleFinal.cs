@@ -198,6 +198,7 @@ public class BossBattleFinal : MonoBehaviour
         else if (Damage == 3 && Phase == 3)
         {
             bossDead = true;
+            GameAchievements.UnlockTrophy(TrophyIDS.KILL_FINAL_BOSS);
             EndBossFight();
         }
 

@@ -19,7 +19,7 @@ public class ChangeLut : MonoBehaviour
     {
         // Snapshot taken once in Start. Calling originalLut before Start writes null textures and
         // zero.
-        blend = colorCamera.BlendAmount;
+        blend = colorCamera.Exposure;
         LutTexture = colorCamera.LutTexture;
         LutBlendTexture = colorCamera.LutBlendTexture;
     }

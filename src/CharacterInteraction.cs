@@ -213,6 +213,10 @@ public class CharacterInteraction : MonoBehaviour
         if (!interactionHandler.isActiveAndEnabled)
             interactables.Remove(interactionHandler);
         interactionHandler.EndInteraction();
+        // A reaction that cannot be interrupted goes on: it is polled with the auto actions until
+        // it ends and saves.
+        if (interactionHandler.inInteraction)
+            autoActionActivated.Add(interactionHandler);
         interactionHandler = null;
         character.lockMovement = false;
         character.EnableEnemyCollisions();

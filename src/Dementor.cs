@@ -164,8 +164,6 @@ public class Dementor : AgentAI
         }
 
         chaseBehavior.Execute(context);
-
-        aiBehavior.Behave(context);
     }
 
     public void TakeDamage(Damage damage)

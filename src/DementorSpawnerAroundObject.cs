@@ -279,8 +279,7 @@ public class DementorSpawnerAroundObject : Respawnable, IDememtorSpawner
         oTask.spawned = false;
         oTask.position = position;
         oTask.rotation = rotation;
-        // The task spawner is always this instance, whatever spawner argument is passed in.
-        oTask.spawner = this;
+        oTask.spawner = spawner;
         oTask.coro = SpawnCoro(oTask);
 
         spawnCoroutines.Add(oTask);

@@ -26,9 +26,14 @@ public class Door : MonoBehaviour
 		}
 	}
 
-	void Start ()
+	// Found in Awake: CloseDoorOnEnter and SaveDoor set the door from their own Start.
+	void Awake ()
 	{
 			animator = GetComponent<Animator>();
+	}
+
+	void Start ()
+	{
             if (isOpen)
             {
                 // A normalized time of 1 jumps straight to the last frame of the state, so the

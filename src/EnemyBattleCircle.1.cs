@@ -215,8 +215,7 @@ public class EnemyBattleCircle : MonoBehaviour, IEnemyCircle
         {
             slot = 0;
         }
-        // Nothing shown here writes slotsDirections, so this returns its default value.
-        return slotsDirections[slot];
+        return slots[slot];
     }
 
     public Vector3 GetSlot(int slot)

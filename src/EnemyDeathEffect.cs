@@ -155,6 +155,8 @@ public class EnemyDeathEffect : MonoBehaviour
             yield return new WaitForSeconds(fadeDelay);
         }
 
+        ChangeMaterials();
+
         // Fade out
         while (alpha > 0.0f)
         {

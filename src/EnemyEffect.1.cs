@@ -16,10 +16,11 @@ public class EnemyEffect : MonoBehaviour
             effect.Play();
         }
 
-        // A MoveSetID of 0 or less leaves the Animator's current move set unchanged.
+        // A MoveSetID of 0 or less leaves the current move set unchanged.
         if (MoveSetID > 0) //Only change the move set if needed
         {
-            GetComponent<Animator>().SetFloat("MoveSet_ID", MoveSetID);
+            // Kept on the melee manager, whose move set AgentAI writes to the animator every tick.
+            GetComponent<iMeleeManager>().MoveSet_ID = (int)MoveSetID;
         }
     }
 }

@@ -28,8 +28,9 @@ public class ForceField : MonoBehaviour {
             ContactPoint contact = collision.contacts[0];
             Vector3 forceDirection = contact.normal;
             IHitHandler handler = collision.gameObject.GetComponent<Invector.vCharacter>() as IHitHandler;
-            // The colliding object must have a vCharacter that implements IHitHandler.
-            handler.KnockdownForce(-forceDirection);
+            // A body that is no IHitHandler (a dementor) is not knocked down, but the field still flashes.
+            if (handler != null)
+                handler.KnockdownForce(-forceDirection);
 
             EffectOnCollision();
         }

@@ -106,11 +106,12 @@ public static class GameAchievements
                         game.GetLevelVariable("FORESTA_GIGANTE").IntValue == 2 &&
                         game.GetLevelVariable("CITTA_GIGANTE").IntValue == 2;
             case TrophyIDS.KILL_FINAL_BOSS:
-                // FINAL_BOSS is read both as a bool and as an int; the two checks depend on how
-                // VariantValue stores it.
-                return !game.GetLevelVariable("FINAL_BOSS").BoolValue;
+                // FINAL_BOSS is a Boolean, true only while the final fight runs (BossBattleFinal's
+                // bossBattleVar; Arianna.SetLifeless reads it so): it never records the kill, so
+                // BossBattleFinal grants this trophy and EndLevel grants COMPLETE_NORMAL.
+                return false;
             case TrophyIDS.COMPLETE_NORMAL:
-                return game.GetLevelVariable("FINAL_BOSS").IntValue == 2;
+                return false;
         }
         return false;
     }

@@ -28,7 +28,7 @@ public class GroupBehavior : MonoBehaviour
     }
 
     public void Reset() => this.gratendAttack = false;
-    public void ReleaseSlot() => this.battleCircle?.ReleaseSlot(this);
+    public void ReleaseSlot() { this.battleCircle?.ReleaseSlot(this); this.gratendAttack = false; }
     public bool RequestSlot() => this.battleCircle == null || this.battleCircle.RequestSlot(this);
 
     public int GetSlotAssigned() => this.battleCircle == null ? -1 : this.battleCircle.GetAssignedSlot(this);
@@ -39,8 +39,8 @@ public class GroupBehavior : MonoBehaviour
     {
         if (this.battleCircle == null)
             return true;
-        // A grant is remembered until Reset or CancelAttack, so the circle is asked only once per
-        // grant.
+        // A grant is remembered until Reset, CancelAttack or ReleaseSlot (the circle cancels the
+        // attack with the slot), so the circle is asked only once per grant.
         if (!this.gratendAttack)
             this.gratendAttack = this.battleCircle.RequestAttack(this);
         return this.gratendAttack;

@@ -26,8 +26,9 @@ public abstract class InteractObject : MonoBehaviour {
 	}
 	
 	public void EndInteraction() {
-		terminateInteraction = true;
+		// Disabled first, so a subclass's OnDisable still sees the interaction running.
 		enabled = false;
+		terminateInteraction = true;
 		OnEndInteraction();
 	}
 

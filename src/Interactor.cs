@@ -105,6 +105,11 @@ public class Interactor : InteractObject
         {
             this.Stop();
         }
+        // The stopped coroutine can no longer end the cinematic; ending one not started does nothing.
+        if (this.isCinematic && GameController.instance != null)
+        {
+            GameController.instance.EndCinematic(this);
+        }
     }
 
     public bool isPlaying
@@ -116,10 +121,12 @@ public class Interactor : InteractObject
     }
 
     /// <summary>
-    /// Resets the terminate flag so a finished Interactor can be replayed.
+    /// Resets the terminate flag so a finished Interactor can be replayed; playing again while
+    /// playing restarts it in place of the running coroutine.
     /// </summary>
     public void Play()
     {
+        base.StopAllCoroutines();
         this.terminateInteraction = false;
         this.timelinePlayer.stopMode = this.stopMode;
         this.StartPlayingTimeline();

@@ -53,5 +53,11 @@ public class NavPoint : MonoBehaviour
             // Passing null deactivates every nav point.
             navs[i].SetActive(navs[i] == navPoint);
         }
+        // The search finds active points only, so the chosen one may have been switched off by an
+        // earlier choice.
+        if (navPoint != null)
+        {
+            navPoint.SetActive(true);
+        }
     }
 }

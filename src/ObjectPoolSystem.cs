@@ -167,7 +167,7 @@ public class ObjectPoolSystem: MonoBehaviour
         }
         else
         {
-            Destroy( prefab );
+            Destroy( prefab, time );
         }
     }
 

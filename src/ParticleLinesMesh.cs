@@ -40,6 +40,14 @@ public class ParticleLinesMesh : ParticleLines
         shapeModule.shapeType = ParticleSystemShapeType.MeshRenderer;
         // Edge makes particles spawn along the mesh edges rather than on its faces.
         shapeModule.meshShapeType = ParticleSystemMeshShapeType.Edge;
+        // The line shows for one cycle of the system; AriannaFinder waits while this is enabled.
+        enabled = vertexCount > 1;
+        Invoke("EndLine", particleSystem.main.duration);
+    }
+
+    void EndLine()
+    {
+        enabled = false;
     }
 
     void GenerateVertices(Vector3[] corners, float pathLen)

@@ -153,6 +153,7 @@ public class PickableObject : InteractObject, ISaveable
             {
                 Save(context);
             }
+            saveLocK.Unlock();
         }
     }
 

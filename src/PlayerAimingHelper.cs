@@ -129,9 +129,8 @@ public class PlayerAimingHelper : AimingHelper, ILockOnHelper
     {
         public int Compare(LockOnTarget x, LockOnTarget y)
         {
-            // The arguments are reversed, so the list is sorted by descending distance from the
-            // screen center.
-            return y.distance.CompareTo(x.distance);
+            // Nearest the screen center first: index 0 is the target picked on lock-on.
+            return x.distance.CompareTo(y.distance);
         }
     }
 

@@ -260,7 +260,8 @@ public class SaveManager : MonoBehaviour
 
     public void CreateNewNightmare(int sourceSlot)
     {
-        if (HasDataInSlot(currentSlotIndex))
+        // The source slot itself may be the target; any other target must be deleted first.
+        if (currentSlotIndex != sourceSlot && HasDataInSlot(currentSlotIndex))
         {
             dbg.LogError("You must delete the slot before create a new one");
             return;
@@ -283,8 +284,11 @@ public class SaveManager : MonoBehaviour
         // Context is cleared before the copy; only the values copied below carry over.
         CreateContext();
 
+        GameDataSlot source = dataSlots[sourceSlot];
+        // Over its own source the target gets a new slot, so the source keeps its data for the copy.
+        if (sourceSlot == currentSlotIndex) dataSlots[currentSlotIndex] = null;
         CreateSaveSlot(2);
-        CopyDataForNightmare(dataSlots[sourceSlot]);
+        CopyDataForNightmare(source);
         Save();
     }
 
@@ -353,6 +357,7 @@ public class SaveManager : MonoBehaviour
     public void SetCurrentSlot(int slotIndex)
     {
         currentSlotIndex = slotIndex;
+        PlayerPrefs.SetInt("LastSelectedSlot", slotIndex); // UIMainMenuManager restores it at the next start.
     }
 
     public void DeleteSlot(int slotIndex)
@@ -547,19 +552,19 @@ public class SaveManager : MonoBehaviour
             try
             {
                 buffer = saveProvider.ReadFile(slotFilename[slotIndex]);
+
+                if (buffer != null)
+                {
+                    GameDataSlot slot = new GameDataSlot();
+                    slot.ReadFromBuffer(buffer);
+                    dataSlots[slotIndex] = slot;
+                }
             }
             catch (Exception e)
             {
                 dbg.LogException(e);
-                // Read failure sets DataError and leaves the slot's previous data.
+                // A read or parse failure sets DataError and leaves the slot's previous data.
                 errorCode = EResult.DataError;
-            }
-
-            if (buffer != null)
-            {
-                GameDataSlot slot = new GameDataSlot();
-                slot.ReadFromBuffer(buffer);
-                dataSlots[slotIndex] = slot;
             }
         }
     }

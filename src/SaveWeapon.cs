@@ -84,6 +84,11 @@ public class SaveWeapon : MonoBehaviour, ISaveable
     /// <param name="context">The save system object used for dialog with underlaying provider.</param>
     public void Save(SaveDataContext context)
     {
+        if (GameController.instance.disableWeaponSave)
+        {
+            return;
+        }
+
         WeaponData wdata = context.gameData.GetObject<WeaponData>(key, null);
 
         // if it doesn't exist, crate it
@@ -91,11 +96,6 @@ public class SaveWeapon : MonoBehaviour, ISaveable
         {
             wdata = context.factory.Create<WeaponData>();
             context.gameData.SetObject(key, wdata);
-        }
-        
-        if (GameController.instance.disableWeaponSave)
-        {
-            return;
         }
 
         // store go activ state

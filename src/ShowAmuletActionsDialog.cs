@@ -61,7 +61,8 @@ public class ShowAmuletActionsDialog : ShowUIDialogInteractor
     /// </summary>
     private void SetupText()
     {
-        TextMeshProUGUI componentInChildren = this.dialog.GetComponentInChildren<TextMeshProUGUI>();
+        // The popup is still hidden here, so its inactive text is searched too.
+        TextMeshProUGUI componentInChildren = this.dialog.GetComponentInChildren<TextMeshProUGUI>(true);
         Sprite inputActionSprite = ControllerGlyphMap.GetInputActionSprite("Heal", 0);
         Sprite sprite = ControllerGlyphMap.GetInputActionSprite("BoostMode", 0);
         string text = Localizations.GetText(this.text);

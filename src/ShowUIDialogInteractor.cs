@@ -34,7 +34,8 @@ public class ShowUIDialogInteractor : InteractObject
                 this.dialog = UIEndGameHUD.current.tutorialPopup;
             }
         }
-        TextMeshProUGUI componentInChildren = this.dialog.GetComponentInChildren<TextMeshProUGUI>();
+        // The popup is still hidden here, so its inactive text is searched too.
+        TextMeshProUGUI componentInChildren = this.dialog.GetComponentInChildren<TextMeshProUGUI>(true);
         componentInChildren.text = Localizations.GetText(this.text);
         componentInChildren.fontSize = (float)this.fontSize;
         this.thePlayer = player;

@@ -34,8 +34,7 @@ public class SpellDamage : PoolBehavior {
         damageTimer = 0;
         delay = activationDelay;
         timer = duration;
-        // -1 marks the ID unassigned; one ID is fetched at the first hit and kept for every later
-        // tick of this cast.
+        // -1 until the first tick; every tick fetches its own ID.
         damage.attackID = -1;
         particles.Stop();
         particles.time = 0f;
@@ -95,10 +94,8 @@ public class SpellDamage : PoolBehavior {
 
     void DealDamage()
     {
-        if(damage.attackID == -1)
-        {
-            damage.attackID = AttackIDProvider.GetAttackID();
-        }
+        // A new ID per tick: targets skip a repeated ID, so one ID per cast would hurt only once.
+        damage.attackID = AttackIDProvider.GetAttackID();
 
         Collider[] hitColliders = Physics.OverlapSphere(transform.position, radius, layer ,QueryTriggerInteraction.Ignore);
         foreach (var hitCollider in hitColliders)

@@ -376,12 +376,14 @@ public class Teseo : vThirdPersonAnimator, IHitHandler
    }
 
    /// <summary>
-   /// Stored runes are capped at maxStaminaRunes before stamina is rebuilt from the base. Example:
+   /// The picked rune is counted and stored runes are capped at maxStaminaRunes before stamina is
+   /// rebuilt from the base. Example:
    /// base 100, 3 runes at 10 gives 130. Boost mode keeps current stamina untouched.
    /// </summary>
    public void PickedStaminaRune()
    {
       var progression = GameController.instance.Progression;
+      progression.StaminaScrolls++;
 
       if (progression.StaminaScrolls > maxStaminaRunes)
       {
@@ -625,6 +627,8 @@ public class Teseo : vThirdPersonAnimator, IHitHandler
       GameController.instance.disableWeaponSave = false;
 
       Revive();
+      // A kill floor marks the death it caused; the next life starts unmarked.
+      killedByFloor = false;
       ResetActionsAndVars();
       ResetMovementLocks();
       EnableEnemyCollisions();

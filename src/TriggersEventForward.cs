@@ -6,6 +6,7 @@ using UnityEngine.Events;
 /// </summary>
 public class TriggersEventForward : MonoBehaviour
 {
+    [System.Serializable]
     public class TriggerEvent : UnityEvent<Collider>
     {
         

@@ -286,8 +286,8 @@ public class UICreateGameScreen : UIMenuScreen, ISaveSlotSelectHandler
     }
 
     /// <summary>
-    /// The target slot may be the same as the source slot. The target is deleted before
-    /// CreateNewNightmare reads the source.
+    /// The target slot may be the same as the source slot; only another game in the target is
+    /// deleted, since CreateNewNightmare reads the source.
     /// </summary>
     private void CreateAndStartNewNightmarMode()
     {
@@ -297,7 +297,7 @@ public class UICreateGameScreen : UIMenuScreen, ISaveSlotSelectHandler
 
         saveManager.SetCurrentSlot(selectedSaveSlot);
 
-        if (saveManager.HasDataInSlot(selectedSaveSlot)) // overriding a nightmare game.
+        if (selectedSaveSlot != nightmareSourceSlot && saveManager.HasDataInSlot(selectedSaveSlot)) // overriding a nightmare game.
         {
             saveManager.DeleteSlot(selectedSaveSlot);
         }

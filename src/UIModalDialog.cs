@@ -16,12 +16,13 @@ public class UIModalDialog : MonoBehaviour
 
     public void Choice(string question, UnityEngine.Events.UnityAction cancelEvent) {
         gameObject.SetActive(true);
-		// Listeners are cleared first so handlers from an earlier question never fire again.
-		this.cancelButton.onClick.RemoveAllListeners();
-        this.cancelButton.onClick.AddListener(cancelEvent);
+		// Listeners are cleared first so handlers from an earlier question never fire again. The one
+		// button shown is yes, so it carries the action.
+		this.yesButton.onClick.RemoveAllListeners();
+        this.yesButton.onClick.AddListener(cancelEvent);
 		// ClosePanel is added after the caller's action, so that action runs while the dialog is
 		// still active.
-		this.cancelButton.onClick.AddListener(ClosePanel);
+		this.yesButton.onClick.AddListener(ClosePanel);
         message.text = question;
 		this.yesButton.gameObject.SetActive(true);
 		this.noButton.gameObject.SetActive(false);

@@ -136,8 +136,8 @@ public class VariantDict : SerializableDictionary<string, VariantValue>
             // Keys missing from the save keep their current values.
             if(context.gameData.HasKey(keys[i]))
             {
-                // The assignment goes through Value, so a type that GetVariantType does not know,
-                // such as double, turns the entry into Null.
+                // The assignment goes through Value, so a type that GetVariantType does not know
+                // turns the entry into Null.
                 values[i].Value = context.gameData.UnsafeGet(keys[i]);
             }
         }

@@ -255,6 +255,7 @@ public class VariantValue
         case TypeCode.Int32:
             return VariantType.Integer;
         case TypeCode.Single:
+        case TypeCode.Double:
             return VariantType.Float;
         }
         // This is an exact type match, so other UnityEngine.Object types come back as Null.

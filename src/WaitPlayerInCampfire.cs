@@ -126,8 +126,8 @@ public class WaitPlayerInCampfire : AriannaAction
 
         if (!arianna.waitBonfire)
         {
-            // Check if we have reached the lightsource
-            if (arianna.agent.hasPath && arianna.agent.remainingDistance < 2f * arianna.moveToStopDistance)
+            // Walks on until within twice the stop distance of the spot by the fire, then sits.
+            if (arianna.agent.hasPath && arianna.agent.remainingDistance > 2f * arianna.moveToStopDistance)
             {
                 arianna.UpdateAgentSpeed(arianna.moveToSpeed);
             }

@@ -227,8 +227,9 @@ public class WorldStreaming : MonoBehaviour {
             // Clear current in-scene objects
             if (prevChunck != null)
             {
-                prevChunck.sector.SetInactive();
+                // Saved while still active: an inactive sector skips its save.
                 prevChunck.sector.UpdateSaveObjectsAndPickables();
+                prevChunck.sector.SetInactive();
             }
 
             yield return WaitLoadCompleted();

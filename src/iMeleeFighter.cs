@@ -211,6 +211,7 @@ public class iMeleeManager : MonoBehaviour
 	public int MoveSet_ID
 	{
 		get { return movesetID;  }
+		set { movesetID = value; }
 	}
 
 	public int AttackSet_ID

@@ -118,8 +118,6 @@ public abstract class SaveObject
     /// <param name="context">Context.</param>
     public void LoadOrCreate(SaveDataContext context)
     {
-        // The guard is locked here but never released, so later calls to Load() and
-        // SaveWithContext() on this object return early.
         if (guard.Lock())
         {
             if (context.gameData.HasKey(key))
@@ -132,6 +130,7 @@ public abstract class SaveObject
                 // first save comes from its state in the scene.
                 SaveWithContext(context);
             }
+            guard.Unlock();
         }
     }
 

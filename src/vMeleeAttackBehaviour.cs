@@ -58,7 +58,11 @@ public class vMeleeAttackBehaviour : StateMachineBehaviour
         if (!isActive && stateInfo.normalizedTime >= startDamage && stateInfo.normalizedTime < endDamage)
         {
             isActive = true;
-            this.iMeleeManager.EnableDamage(attackParams);
+            // A ranged weapon shoots its projectile when the window opens instead of sweeping a blade.
+            if (this.iMeleeManager.hasRangeWeapon)
+                this.iMeleeManager.RangeAttack(attackParams);
+            else
+                this.iMeleeManager.EnableDamage(attackParams);
         }
         else if (isActive && stateInfo.normalizedTime >= endDamage)
         {

@@ -91,7 +91,7 @@ namespace AI
 
 			if (currentAction != null)
 			{
-				float dt = Time.deltaTime;
+				float dt = context.deltaTime;
 				// Counts seconds spent in the current action; InitContextState zeroes it on every
 				// switch.
 				context.stateTimer += dt;

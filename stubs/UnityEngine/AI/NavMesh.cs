@@ -1,4 +1,4 @@
-// Stand-in for Unity's NavMesh queries: every point is on a walkable mesh, paths are straight [start, end] lines, raycasts hit nothing.
+// Stand-in for Unity's NavMesh queries: every point is on the mesh (Walkable, or the area of a volume marked on it), paths are straight [start, end] lines (agents take the off-mesh links marked on them), raycasts hit nothing.
 namespace UnityEngine.AI
 {
     public enum NavMeshPathStatus
@@ -75,10 +75,10 @@ namespace UnityEngine.AI
             }
         }
 
-        // The point asked is on the mesh (Walkable); it is found when the filter includes that area.
+        // The point asked is on the mesh (Walkable, or the area marked there); it is found when the filter includes that area.
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            int mask = 1 << WalkableArea;
+            int mask = 1 << StandIn.NavMeshMarks.AreaAt(sourcePosition, WalkableArea);
             if ((areaMask & mask) == 0 || maxDistance < 0f)
             {
                 hit = new NavMeshHit { position = Vector3.positiveInfinity, normal = Vector3.zero, distance = float.PositiveInfinity };
@@ -104,6 +104,68 @@ namespace UnityEngine.AI
             }
             path.SetStraight(sourcePosition, targetPosition);
             return true;
+        }
+    }
+}
+
+namespace StandIn
+{
+    // What a scene marks on its NavMesh, set by the host or a test and cleared by Engine.Reset:
+    // - areas, as a NavMeshModifierVolume marks them: a point inside a marked box is of its area (the last marked wins),
+    //   elsewhere Walkable;
+    // - off-mesh links (start to end), as an OffMeshLink marks them: an agent whose straight walk passes the start of a
+    //   link that brings it nearer its destination steps onto it there.
+    public static class NavMeshMarks
+    {
+        const float Reach = 0.1f;
+
+        static readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<UnityEngine.Bounds, int>> s_areas =
+            new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<UnityEngine.Bounds, int>>();
+        static readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<UnityEngine.Vector3, UnityEngine.Vector3>> s_links =
+            new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<UnityEngine.Vector3, UnityEngine.Vector3>>();
+
+        public static void Area(UnityEngine.Bounds volume, int area)
+        {
+            s_areas.Add(new System.Collections.Generic.KeyValuePair<UnityEngine.Bounds, int>(volume, area));
+        }
+
+        public static void Link(UnityEngine.Vector3 start, UnityEngine.Vector3 end)
+        {
+            s_links.Add(new System.Collections.Generic.KeyValuePair<UnityEngine.Vector3, UnityEngine.Vector3>(start, end));
+        }
+
+        public static void Clear()
+        {
+            s_areas.Clear();
+            s_links.Clear();
+        }
+
+        internal static int AreaAt(UnityEngine.Vector3 point, int otherwise)
+        {
+            for (int i = s_areas.Count - 1; i >= 0; i--)
+            {
+                if (s_areas[i].Key.Contains(point)) return s_areas[i].Value;
+            }
+            return otherwise;
+        }
+
+        // The first link whose start lies within reach of the step [from, to] and whose end is nearer the destination.
+        internal static bool LinkOnTheWay(UnityEngine.Vector3 from, UnityEngine.Vector3 to, UnityEngine.Vector3 destination, out UnityEngine.Vector3 start, out UnityEngine.Vector3 end)
+        {
+            foreach (var link in s_links)
+            {
+                UnityEngine.Vector3 step = to - from;
+                float t = step.sqrMagnitude > 0f ? UnityEngine.Mathf.Clamp01(UnityEngine.Vector3.Dot(link.Key - from, step) / step.sqrMagnitude) : 0f;
+                if (UnityEngine.Vector3.Distance(from + step * t, link.Key) <= Reach
+                    && (link.Value - destination).sqrMagnitude < (link.Key - destination).sqrMagnitude)
+                {
+                    start = link.Key;
+                    end = link.Value;
+                    return true;
+                }
+            }
+            start = end = UnityEngine.Vector3.zero;
+            return false;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's NavMeshAgent: walks straight to its destination at its speed each frame (no mesh, no avoidance, no acceleration).
+// Stand-in for Unity's NavMeshAgent: walks straight to its destination at its speed each frame (no mesh, no avoidance, no acceleration), taking the off-mesh links marked on the way.
 namespace UnityEngine.AI
 {
     public enum ObstacleAvoidanceType
@@ -19,6 +19,8 @@ namespace UnityEngine.AI
         bool m_stopped;
         float m_remaining;
         Vector3 m_desiredVelocity;
+        bool m_onLink;
+        OffMeshLinkData m_link;
 
         public float speed { get; set; } = 3.5f;
         public float angularSpeed { get; set; } = 120f;
@@ -38,8 +40,8 @@ namespace UnityEngine.AI
         public bool isOnNavMesh { get { return isActiveAndEnabled; } }
         public bool hasPath { get { return m_hasPath; } }
         public bool pathPending { get { return false; } }
-        public bool isOnOffMeshLink { get { return false; } }
-        public OffMeshLinkData currentOffMeshLinkData { get { return new OffMeshLinkData(); } }
+        public bool isOnOffMeshLink { get { return m_onLink; } }
+        public OffMeshLinkData currentOffMeshLinkData { get { return m_onLink ? m_link : new OffMeshLinkData(); } }
         public NavMeshPathStatus pathStatus { get { return m_hasPath ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid; } }
         public float remainingDistance { get { return m_hasPath ? m_remaining : 0f; } }
         public Vector3 pathEndPosition { get { return m_hasPath ? m_destination : Position; } }
@@ -117,6 +119,7 @@ namespace UnityEngine.AI
         public bool Warp(Vector3 newPosition)
         {
             m_hasPath = false;
+            m_onLink = false;
             m_position = newPosition;
             m_placed = true;
             transform.position = newPosition;
@@ -125,8 +128,15 @@ namespace UnityEngine.AI
             return true;
         }
 
+        // Leaves the link at its end; the walk goes on from there.
         public void CompleteOffMeshLink()
         {
+            if (!m_onLink) return;
+            m_onLink = false;
+            m_position = m_link.endPos;
+            m_placed = true;
+            if (updatePosition) transform.position = m_link.endPos;
+            UpdateRemaining();
         }
 
         bool CheckOnNavMesh(string what)
@@ -136,12 +146,11 @@ namespace UnityEngine.AI
             return false;
         }
 
-        // Within a hair of the stopping distance counts as there, so remainingDistance <= stoppingDistance holds on arrival.
+        // The straight distance left to the destination.
         void UpdateRemaining()
         {
             if (!m_hasPath) return;
-            float d = Vector3.Distance(Position, m_destination);
-            m_remaining = d <= stoppingDistance + Arrived ? Mathf.Min(d, stoppingDistance) : d;
+            m_remaining = Vector3.Distance(Position, m_destination);
         }
 
         const float Arrived = 1e-4f;
@@ -150,9 +159,21 @@ namespace UnityEngine.AI
         {
             float dt = Time.deltaTime;
             Vector3 pos = Position;
+            Vector3 from = pos;
             Vector3 step = Vector3.zero;
             m_desiredVelocity = Vector3.zero;
-            if (m_hasPath && !m_stopped)
+            if (m_onLink)
+            {
+                // On a link it waits to be moved across, unless it crosses by itself at its speed.
+                if (autoTraverseOffMeshLink)
+                {
+                    Vector3 across = Vector3.MoveTowards(pos, m_link.endPos, speed * dt);
+                    step = across - pos;
+                    pos = across;
+                    if (pos == m_link.endPos) m_onLink = false;
+                }
+            }
+            else if (m_hasPath && !m_stopped)
             {
                 Vector3 to = m_destination - pos;
                 float dist = to.magnitude;
@@ -160,9 +181,18 @@ namespace UnityEngine.AI
                 {
                     Vector3 dir = to / dist;
                     m_desiredVelocity = dir * speed;
-                    float move = Mathf.Min(speed * dt, dist - stoppingDistance);
+                    // Whole steps, as Unity's agent moves: the step that enters the stopping distance ends a little inside it.
+                    float move = Mathf.Min(speed * dt, dist);
                     step = dir * move;
-                    pos = dist - move <= stoppingDistance ? m_destination - dir * stoppingDistance : pos + step;
+                    pos = move >= dist ? m_destination : pos + step;
+                    Vector3 linkStart, linkEnd;
+                    if (StandIn.NavMeshMarks.LinkOnTheWay(from, pos, m_destination, out linkStart, out linkEnd))
+                    {
+                        step = linkStart - from;
+                        pos = linkStart;
+                        m_onLink = true;
+                        m_link = new OffMeshLinkData { valid = true, activated = true, startPos = linkStart, endPos = linkEnd };
+                    }
                 }
             }
             m_position = pos;

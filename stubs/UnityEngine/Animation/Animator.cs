@@ -134,6 +134,8 @@ namespace UnityEngine
             public StateRun current;
             public StateRun pending;
             public float pendingTime;
+            public StateRun next;       // target of the exit-time transition under way, else null
+            public float nextTime;      // seconds of that transition gone by
         }
 
         // Everything built from the controller; not carried by Instantiate (a clone starts fresh, as in Unity).
@@ -417,16 +419,19 @@ namespace UnityEngine
             return Info(Layers[layerIndex].current);
         }
 
-        // No transitions: there is never a next state.
+        // Only exit-time transitions with a duration are ever under way (no blending).
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
         {
-            ValidLayer(layerIndex);
-            return new AnimatorStateInfo();
+            if (!ValidLayer(layerIndex) || Layers[layerIndex].next == null) return new AnimatorStateInfo();
+            LayerRun l = Layers[layerIndex];
+            AnimatorStateInfo info = Info(l.next);
+            info.normalizedTime = l.nextTime / (l.next.def.length > 0f ? l.next.def.length : 1f);
+            return info;
         }
 
         public bool IsInTransition(int layerIndex)
         {
-            return false;
+            return layerIndex >= 0 && layerIndex < Layers.Count && Layers[layerIndex].next != null;
         }
 
         static AnimatorStateInfo Info(StateRun s)
@@ -466,6 +471,7 @@ namespace UnityEngine
                 LayerRun l = m_run.layers[i];
                 l.current = null;
                 l.pending = null;
+                l.next = null;
                 l.weight = i == 0 ? 1f : (m_controller != null && i < m_controller.layers.Count ? m_controller.layers[i].defaultWeight : 0f);
             }
             m_matching = false;
@@ -512,23 +518,36 @@ namespace UnityEngine
                 AnimatorStateInfo info = Info(cur);
                 foreach (StateMachineBehaviour b in cur.behaviours.ToArray())
                     Call(() => b.OnStateUpdate(this, info, i));
-                if (l.current == cur && !cur.def.loop && cur.normalizedTime >= 1f && !string.IsNullOrEmpty(cur.def.next))
+                if (l.next != null && l.current == cur && l.pending == null)
+                {
+                    l.nextTime += deltaTime * speed;
+                    if (l.nextTime >= cur.def.transitionDuration)
+                        Enter(l, i, l.next, l.nextTime / (l.next.def.length > 0f ? l.next.def.length : 1f));
+                }
+                else if (l.current == cur && !cur.def.loop && cur.normalizedTime >= 1f && !string.IsNullOrEmpty(cur.def.next))
                 {
                     int nextLayer;
                     StateRun next = FindState(StringToHash(cur.def.next), i, out nextLayer);
-                    if (next != null && l.pending == null) Enter(l, i, next, 0f);
+                    if (next != null && l.pending == null && cur.def.transitionDuration > 0f)
+                    {
+                        l.next = next;
+                        l.nextTime = 0f;
+                    }
+                    else if (next != null && l.pending == null) Enter(l, i, next, 0f);
                 }
             }
             UpdateMatch();
-            gameObject.SendMessage("OnAnimatorMove", SendMessageOptions.DontRequireReceiver);
+            // Engine callbacks, so only enabled behaviours get them.
+            Messages.SendToObject(gameObject, "OnAnimatorMove", null, true);
             for (int i = 0; i < layers.Count; i++)
             {
-                if (layers[i].ikPass) gameObject.SendMessage("OnAnimatorIK", i, SendMessageOptions.DontRequireReceiver);
+                if (layers[i].ikPass) Messages.SendToObject(gameObject, "OnAnimatorIK", i, true);
             }
         }
 
         void Enter(LayerRun l, int layerIndex, StateRun s, float normalizedTime)
         {
+            l.next = null;
             StateRun old = l.current;
             if (old != null)
             {

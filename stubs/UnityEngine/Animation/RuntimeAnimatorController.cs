@@ -5,7 +5,9 @@
 //   states      - AnimatorStateDefinition {name, tag, length (s, default 1), speed, loop, layer, stateMachine, next, behaviours}.
 //                 The first state listed for a layer is that layer's default state, entered on the animator's first update.
 //                 "behaviours" are prototypes: each Animator clones them once per state (GetBehaviour finds the clones).
-//                 "next" (optional) is entered when a non-looping state reaches normalizedTime 1 (an exit-time transition).
+//                 "next" (optional) is entered when a non-looping state reaches normalizedTime 1 (an exit-time transition);
+//                 with "transitionDuration" (s) > 0 that transition lasts so long: IsInTransition is true and
+//                 GetNextAnimatorStateInfo gives "next" meanwhile, and "next" is entered (OnStateEnter) at its end.
 //                 "stateMachine" (optional) names the sub-state machine holding the state; entering a state of a different
 //                 machine sends OnStateMachineEnter(animator, StringToHash(stateMachine)) to that state's behaviours.
 //   parameters  - Unity's AnimatorControllerParameter {name, type, defaultFloat, defaultInt, defaultBool}.
@@ -49,6 +51,7 @@ namespace UnityEngine
         public int layer;
         public string stateMachine = "";
         public string next = "";
+        public float transitionDuration;
         public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
     }
 

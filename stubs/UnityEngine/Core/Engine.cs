@@ -37,6 +37,7 @@ namespace StandIn
             InputDevice.Clear();
             PlayerPrefs.Reload();
             Physics.ResetState();
+            NavMeshMarks.Clear();
             MediaEngine.Reset();
             UnityEngine.Random.InitState(0);
             QuitRequested = false;

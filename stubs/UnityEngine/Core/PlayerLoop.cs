@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop: activation messages, one frame per Step (Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate), destruction and scene loads.
+// Stand-in for Unity's player loop: activation messages, one frame per Step (Start, FixedUpdate, Update, coroutines, Invoke, animation and navigation, LateUpdate, OnGUI), destruction and scene loads.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -243,11 +243,13 @@ namespace UnityEngine
             }
         }
 
-        static void EngineHooks(bool fixedStep)
+        // Animation and navigation update between Update and LateUpdate (Unity's PreLateUpdate); the rest after LateUpdate.
+        static void EngineHooks(bool fixedStep, bool preLate = false)
         {
             foreach (Component c in s_engineComponents.ToArray())
             {
                 if (c.m_destroyed || c.gameObject == null || !c.gameObject.activeInHierarchy) continue;
+                if (!fixedStep && (c is Animator || c is Animation || c is UnityEngine.AI.NavMeshAgent) != preLate) continue;
                 Behaviour b = c as Behaviour;
                 if (b != null && !b.m_enabled) continue;
                 try
@@ -315,6 +317,7 @@ namespace UnityEngine
             UpdatePass("Update");
             CoroutineScheduler.RunPhase(YieldPhase.Update);
             RunInvokes();
+            EngineHooks(false, true);
             UpdatePass("LateUpdate");
             EngineHooks(false);
             try
@@ -325,6 +328,7 @@ namespace UnityEngine
             {
                 Debug.LogException(e);
             }
+            UpdatePass("OnGUI");
             CoroutineScheduler.RunPhase(YieldPhase.EndOfFrame);
             ProcessDestroys();
             Application.ProcessQuit();

@@ -1,4 +1,4 @@
-// Stand-in for Unity's immediate-mode GUI and Gizmos: debug and editor calls draw nothing; buttons are never pressed and fields return the value given.
+// Stand-in for Unity's immediate-mode GUI and Gizmos: debug and editor calls draw nothing; a button is clicked in the frame its label is pressed as an action on the input device, and fields return the value given.
 namespace UnityEngine
 {
     public sealed class GUILayoutOption
@@ -22,7 +22,7 @@ namespace UnityEngine
 
     public static class GUILayout
     {
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+        public static bool Button(string text, params GUILayoutOption[] options) { return StandIn.InputDevice.GetButtonDown(text); }
 
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
     }

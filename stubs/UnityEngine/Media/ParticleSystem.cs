@@ -68,7 +68,14 @@ namespace UnityEngine
         public EmissionModule emission { get { return new EmissionModule(this); } }
         public ShapeModule shape { get { return new ShapeModule(this); } }
 
-        public bool isPlaying { get { return m_Playing && gameObject.activeInHierarchy && !Interrupted; } }
+        public bool isPlaying { get { return (m_Playing && gameObject.activeInHierarchy && !Interrupted) || PlaysOnActivation; } }
+
+        // Activated since its last update with playOnAwake: it plays from the activation, as in Unity, though the update
+        // that starts it here is still to come.
+        bool PlaysOnActivation
+        {
+            get { return m_PlayOnAwake && gameObject.activeInHierarchy && m_LastUpdateFrame < Time.frameCount - 1; }
+        }
 
         // Deactivated since the last update, after the system started: the deactivation stopped it.
         bool Interrupted
@@ -119,7 +126,7 @@ namespace UnityEngine
         {
             foreach (ParticleSystem system in Systems(withChildren))
             {
-                if (!system.Interrupted && (system.m_Playing || system.m_Particles.Count > 0)) return true;
+                if (system.PlaysOnActivation || (!system.Interrupted && (system.m_Playing || system.m_Particles.Count > 0))) return true;
             }
             return false;
         }
