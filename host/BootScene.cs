@@ -46,7 +46,7 @@ namespace Host
 
             services.AddComponent<ControllerManager>();
             services.AddComponent<EventDispatcher>();
-            new GameObject("EventSystem").AddComponent<EventSystem>();
+            new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
 
             var canvas = new GameObject("Canvas").AddComponent<Canvas>();
             var controller = new GameObject("FirstSceneController").AddComponent<FirstSceneController>();

@@ -51,12 +51,18 @@ namespace Game.Tests
             Assert.True(controller.errorCanvasGroup.gameObject.activeSelf);
             Assert.Null(GameObject.Find("MainMenuMarker"));
 
-            controller.LoadError_Retry();
+            Assert.Contains("> Retry", ScreenReader.Read());
+            int logged = Engine.LogLines.Count;
+            InputDevice.Press("UISubmit");
             Step(3);
+            Assert.True(Engine.LogLines.Count > logged);
             Assert.True(controller.errorCanvasGroup.gameObject.activeSelf);
 
-            InputDevice.Press("UIVertical");
-            controller.LoadError_Continue();
+            InputDevice.SetAxis("UIVertical", -1f);
+            Step(2);
+            InputDevice.SetAxis("UIVertical", 0f);
+            Assert.Contains("> Continue", ScreenReader.Read());
+            InputDevice.Press("UISubmit");
             Step(3);
             Assert.NotNull(GameObject.Find("MainMenuMarker"));
         }

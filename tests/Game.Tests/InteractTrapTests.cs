@@ -59,6 +59,29 @@ namespace Game.Tests
         }
 
         [Theory]
+        [InlineData(3f, true)]
+        [InlineData(0.3f, false)]
+        public void ARopeKnocksDownACharacterCrossingItFastWithoutHurtingHim(float speed, bool knockedDown)
+        {
+            var player = PlayerFixture.Spawn(new Vector3(0f, 0f, -2f));
+            Engine.Build(() =>
+            {
+                var rope = InteractFixture.Trigger<RopeTrap>(new Vector3(0f, 0.5f, 0f), new Vector3(2f, 1f, 0.2f));
+                rope.tagsCollection = InteractFixture.Tags("Player");
+                rope.maxActivationAngle = 30f;
+            });
+
+            for (int i = 0; i < 90; i++)
+            {
+                player.transform.position += Vector3.forward * speed / 60f;
+                Step(1);
+            }
+
+            Assert.Equal(knockedDown, player.stunned);
+            Assert.Equal(20, player.currentHealth);
+        }
+
+        [Theory]
         [InlineData(true, true, 20)]
         [InlineData(false, true, 15)]
         [InlineData(false, false, 20)]

@@ -186,8 +186,9 @@ namespace UnityEngine
 
         public bool isInitialized { get { return isActiveAndEnabled; } }
 
-        // No root motion: the animated root stays where the transform is.
-        public Vector3 velocity { get { return Vector3.zero; } }
+        // No root motion: the animated root stays where the transform is, and velocity is how fast the
+        // transform moved over the last animator update.
+        public Vector3 velocity { get { return m_velocity; } }
         public Vector3 deltaPosition { get { return Vector3.zero; } }
         public Vector3 rootPosition { get { return transform.position; } }
         public Quaternion rootRotation { get { return transform.rotation; } }
@@ -496,8 +497,14 @@ namespace UnityEngine
             if (updateMode == AnimatorUpdateMode.AnimatePhysics) Step(Time.fixedDeltaTime);
         }
 
+        Vector3 m_velocity;
+        Vector3? m_lastPosition;
+
         void Step(float deltaTime)
         {
+            Vector3 position = transform.position;
+            if (m_lastPosition.HasValue && deltaTime > 0f) m_velocity = (position - m_lastPosition.Value) / deltaTime;
+            m_lastPosition = position;
             List<LayerRun> layers = Layers;
             for (int i = 0; i < layers.Count; i++)
             {
