@@ -17,7 +17,13 @@ public class GameStats
 
     public static class StatType
     {
-        public const int Death = DEADS, TrapDeath = KILLEDBY_TRAP, SpellDeath = KILLEDBY_SPELL, NormalDeath = KILLEDBY_ENEMY, Dash = DASH, Roll = ROLLS, Handbyhand = SECONDS_HAND_BY_HAND;
+        public const int Death = DEADS;
+        public const int TrapDeath = KILLEDBY_TRAP;
+        public const int SpellDeath = KILLEDBY_SPELL;
+        public const int NormalDeath = KILLEDBY_ENEMY;
+        public const int Dash = DASH;
+        public const int Roll = ROLLS;
+        public const int Handbyhand = SECONDS_HAND_BY_HAND;
     }
 
     static GameStats()

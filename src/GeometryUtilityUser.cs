@@ -7,10 +7,6 @@ public static class GeometryUtilityUser
 {
     public static void CalculateFrustumPlanes(Camera camera, ref Plane[] planes)
     {
-        if (planes == null || planes.Length != 6)
-        {
-            planes = new Plane[6];
-        }
         GeometryUtility.CalculateFrustumPlanes(camera, planes);
     }
 }

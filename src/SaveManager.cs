@@ -286,7 +286,10 @@ public class SaveManager : MonoBehaviour
 
         GameDataSlot source = dataSlots[sourceSlot];
         // Over its own source the target gets a new slot, so the source keeps its data for the copy.
-        if (sourceSlot == currentSlotIndex) dataSlots[currentSlotIndex] = null;
+        if (sourceSlot == currentSlotIndex)
+        {
+            dataSlots[currentSlotIndex] = null;
+        }
         CreateSaveSlot(2);
         CopyDataForNightmare(source);
         Save();

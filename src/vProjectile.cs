@@ -48,10 +48,6 @@ public class vProjectile : MonoBehaviour
     public void SetSender(Transform sender)
     {
         this.sender = sender;
-        if (damage != null)
-        {
-            damage.sender = sender;
-        }
     }
 
     void OnDisable()

@@ -104,6 +104,9 @@ namespace Game.Tests
             AriannaFinder.ShowPath(arianna.player.transform.position, arianna.transform.position, 10f);
             StepSeconds(1.5f);
             Assert.Equal(second.transform.position + new Vector3(0f, 0.5f, 0f), path.transform.position);
+
+            second.ResetCurrentNav();
+            Assert.Null(NavPoint.GetCurrentNavPoint());
         }
 
         [Theory]

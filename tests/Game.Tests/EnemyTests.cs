@@ -125,24 +125,6 @@ namespace Game.Tests
             Assert.False(living.shouldRespawn);
             NoExceptions();
         }
-
-        [Fact]
-        public void TheHeapHandsOutItsItemsInComparerOrderAndGrowsPastItsCapacity()
-        {
-            // Each item is a mutable due time, ordered as the director orders enemies: earliest first.
-            var heap = new BinaryHeap<float[]>(2, Comparer<float[]>.Create((x, y) => y[0].CompareTo(x[0])));
-            foreach (float due in new[] { 5f, 1f, 4f, 2f, 6f, 3f })
-                heap.Add(new[] { due });
-
-            float[] root = heap.Peek();
-            root[0] = 10f;
-            heap.ReheapifyDownFrom(0);
-
-            var order = new List<float>();
-            while (heap.hasNext) order.Add(heap.Remove()[0]);
-            Assert.Equal(new[] { 2f, 3f, 4f, 5f, 6f, 10f }, order);
-            Assert.Throws<System.InvalidOperationException>(() => heap.Peek());
-        }
     }
 
     public class EnemySenseTests : EnemyTestBase

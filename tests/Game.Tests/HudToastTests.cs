@@ -31,8 +31,10 @@ namespace Game.Tests
         public void ATutorialSpotShowsItsHintUntilThePlayerRollsThenRecordsTheRoll()
         {
             var level = StartLevel();
+            level.manager.GetLevelVariable("ActionFlags").IntValue = (int)PlayerAction.ACT_Roll;
             var spot = Tutorial(PlayerAction.ACT_Roll, "#TUT_ROLL");
             Assert.Equal(new[] { "Roll to dodge" }, Lines);
+            Assert.Equal(0, level.manager.GetLevelVariable("ActionFlags").IntValue);
             Assert.Equal("Space", PlayerFixture.Get(level.toast, "icon") is UIGameActionIcon icon ? icon.sprite.name : null);
 
             InputDevice.SetAxis("Vertical", 1f);
@@ -42,6 +44,12 @@ namespace Game.Tests
             Assert.Empty(Lines);
             Assert.True(Learned(PlayerAction.ACT_Roll));
             Assert.False(spot.inInteraction);
+
+            // Learned, the hint is never shown again.
+            var tutorial = spot.GetComponent<TutorialAction>();
+            tutorial.StartInteraction(level.player);
+            Assert.True(tutorial.terminated);
+            Assert.Empty(Lines);
         }
 
         [Fact]

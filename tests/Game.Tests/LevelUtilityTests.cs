@@ -418,25 +418,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LevelUtility_ChoosingANavPointLeavesOnlyThatOneCurrent()
-        {
-            SaveFixture.Level(new VariantDict());
-            NavPoint[] points = new NavPoint[3];
-            Engine.Build(() =>
-            {
-                for (int i = 0; i < points.Length; i++)
-                    points[i] = new GameObject("Nav" + i) { tag = "NavPoint" }.AddComponent<NavPoint>();
-            });
-            points[1].SetCurrentNav();
-            Assert.Same(points[1].gameObject, NavPoint.GetCurrentNavPoint());
-            points[2].SetCurrentNav();
-            Assert.Same(points[2].gameObject, NavPoint.GetCurrentNavPoint());
-            Assert.False(points[0].gameObject.activeSelf || points[1].gameObject.activeSelf);
-            points[2].ResetCurrentNav();
-            Assert.Null(NavPoint.GetCurrentNavPoint());
-        }
-
-        [Fact]
         public void LevelUtility_TheTitleBannerFadesItsTextInHoldsItAndFadesOut()
         {
             CinematicTitleBanner banner = null;
@@ -493,77 +474,6 @@ namespace Game.Tests
             Step(1);
             Assert.Equal(0f, animator.GetLayerWeight(1));
             Assert.True(animator.GetBool("Swimming"));
-        }
-
-        [Fact]
-        public void LevelUtility_AnNPCDialogShowsItsLinesInACinematicUntilTheLastCloses()
-        {
-            LevelFixture.Services();
-            var level = LevelFixture.Start();
-            NPCDialog npc = null;
-            Engine.Build(() =>
-            {
-                var dialog = new GameObject("Dialog").AddComponent<UIAutoCloseDialog>();
-                dialog.message = new GameObject("Message").AddComponent<Text>();
-                dialog.message.transform.SetParent(dialog.transform, false);
-                dialog.closeButton = new GameObject("Close");
-                dialog.closeButton.transform.SetParent(dialog.transform, false);
-                dialog.gameObject.SetActive(false);
-                npc = new GameObject("Witch").AddComponent<NPCDialog>();
-                npc.dialog = dialog;
-                npc.sentences = new[]
-                {
-                    new DialogPhrase { message = "#WITCH_1", autoSkipTime = 1f },
-                    new DialogPhrase { message = "#WITCH_2", autoSkipTime = 1f, showDelay = 0.5f }
-                };
-            });
-            npc.StartInteraction(level.player);
-            Step(1);
-            Assert.True(level.player.cinematic);
-            Assert.Contains(Localizations.GetText("#WITCH_1"), ScreenReader.Read());
-            StepSeconds(1.6f);
-            Assert.Contains(Localizations.GetText("#WITCH_2"), ScreenReader.Read());
-            Assert.False(npc.terminated);
-            StepSeconds(1f);
-            Assert.True(npc.terminated);
-
-            npc.EndInteraction();
-            Assert.False(level.player.cinematic);
-        }
-
-        [Fact]
-        public void LevelUtility_ATutorialShowsItsHintUntilThePlayerDoesTheActionAndNeverAgain()
-        {
-            LevelFixture.Services();
-            var level = LevelFixture.Start();
-            TutorialAction tutorial = null;
-            Engine.Build(() =>
-            {
-                tutorial = new GameObject("RollHint").AddComponent<TutorialAction>();
-                tutorial.actionToExecute = PlayerAction.ACT_Roll;
-                tutorial.message = "#TUT_AMULET";
-            });
-            level.manager.GetLevelVariable("ActionFlags").IntValue = (int)PlayerAction.ACT_Roll;
-            Assert.True(tutorial.CanInteract(level.player));
-
-            tutorial.StartInteraction(level.player);
-            Assert.Equal(0, level.manager.GetLevelVariable("ActionFlags").IntValue);
-            Assert.Contains(Localizations.GetText("#TUT_AMULET"), ScreenReader.Read());
-            Step(5);
-            Assert.False(tutorial.terminated);
-
-            InputDevice.SetAxis("Vertical", 1f);
-            Step(10);
-            InputDevice.Press("Roll");
-            Step(15);
-            Assert.True(tutorial.terminated);
-            Assert.False(level.toast.gameObject.activeSelf);
-            Assert.True(level.manager.GetGlobalVariable("ACT_Roll").BoolValue);
-
-            tutorial.EndInteraction();
-            tutorial.StartInteraction(level.player);
-            Assert.True(tutorial.terminated);
-            Assert.False(level.toast.gameObject.activeSelf);
         }
 
         [Fact]

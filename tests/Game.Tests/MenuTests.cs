@@ -105,7 +105,7 @@ namespace Game.Tests
                 page = Make<StartPage>();
                 page.gameScene = GameConstants.LVL_GAME;
                 page.startButton = new GameObject("Start");
-                MenuFixture.Make<UIControllerIcon>(page.startButton.transform, "Icon").image = MenuFixture.Make<UnityEngine.UI.Image>(page.startButton.transform, "Glyph");
+                HudFixture.Child<UIControllerIcon>(page.startButton.transform, "Icon").image = HudFixture.Child<UnityEngine.UI.Image>(page.startButton.transform, "Glyph");
             });
             Step();
 

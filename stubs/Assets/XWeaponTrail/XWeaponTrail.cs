@@ -5,8 +5,6 @@ namespace Xft
 {
     public class XWeaponTrail : MonoBehaviour
     {
-        public bool activated { get { return gameObject.activeSelf; } }
-
         public void Activate()
         {
             gameObject.SetActive(true);

@@ -69,7 +69,6 @@ namespace UnityEngine
     {
         public int fullPathHash { get; internal set; }
         public int shortNameHash { get; internal set; }
-        public int nameHash { get { return fullPathHash; } }
         public int tagHash { get; internal set; }
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
@@ -122,7 +121,6 @@ namespace UnityEngine
             public AnimatorStateDefinition def;
             public int shortHash, fullHash;
             public float normalizedTime;
-            public bool entered;
             public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
         }
 
@@ -296,7 +294,6 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
         public void SetFloat(int id, float value) { Run.floats[id] = value; Run.dampVelocity.Remove(id); }
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(StringToHash(name), value, dampTime, deltaTime); }
 
         // Damped toward the value over about dampTime seconds.
         public void SetFloat(int id, float value, float dampTime, float deltaTime)
@@ -342,11 +339,6 @@ namespace UnityEngine
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             Request(stateNameHash, layer, normalizedTime, false);
-        }
-
-        public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity)
-        {
-            CrossFade(StringToHash(stateName), transitionDuration, layer, normalizedTimeOffset);
         }
 
         // No blending: the state is entered at once (at the next update), like Play.

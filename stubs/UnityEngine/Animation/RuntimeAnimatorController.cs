@@ -1,5 +1,5 @@
 // Stand-in for Unity's RuntimeAnimatorController: plain lists of layers, states (name, tag, length, loop, layer, behaviours, optional exit-time "next" state) and parameters.
-//
+
 // Design (built by the host or a test; nothing is read from Unity assets):
 //   layers      - AnimatorLayerDefinition {name, defaultWeight, ikPass}; index = list position. Empty list = one "Base Layer".
 //   states      - AnimatorStateDefinition {name, tag, length (s, default 1), speed, loop, layer, stateMachine, next, behaviours}.
@@ -30,8 +30,6 @@ namespace UnityEngine
         public float defaultFloat;
         public int defaultInt;
         public bool defaultBool;
-
-        public int nameHash { get { return Animator.StringToHash(name); } }
     }
 
     public class AnimatorLayerDefinition

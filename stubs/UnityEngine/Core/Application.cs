@@ -45,25 +45,13 @@ namespace UnityEngine
             }
         }
 
-        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\').Replace('\\', '/'); } }
-
-        public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
-
         public static bool isPlaying { get { return true; } }
 
-        public static bool isEditor { get { return false; } }
-
         public static bool isFocused { get; internal set; } = true;
-
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
         public static int targetFrameRate { get; set; } = -1;
 
         public static bool runInBackground { get; set; }
-
-        public static string version { get { return "1.0"; } }
 
         public static void Quit()
         {
@@ -73,8 +61,6 @@ namespace UnityEngine
         }
 
         public static void CancelQuit() { s_quitCancelled = true; }
-
-        public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 
         // End of frame: OnApplicationQuit goes to every behaviour; unless cancelled the loop ends and every object is destroyed.
         internal static void ProcessQuit()
@@ -130,13 +116,6 @@ namespace UnityEngine
 
         public static int height { get { return s_height; } }
 
-        public static float dpi { get { return 96f; } }
-
-        public static Resolution currentResolution
-        {
-            get { return new Resolution { width = s_width, height = s_height, refreshRate = 60 }; }
-        }
-
         public static Resolution[] resolutions
         {
             get
@@ -190,11 +169,7 @@ namespace UnityEngine
         static readonly string[] s_names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
         static int s_level = 3;
 
-        public static string[] names { get { return (string[])s_names.Clone(); } }
-
         public static int GetQualityLevel() { return s_level; }
-
-        public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
 
         public static void SetQualityLevel(int index, bool applyExpensiveChanges)
         {

@@ -60,33 +60,9 @@ namespace UnityEngine
 
         public static void LogException(Exception exception, Object context) { LogException(exception); }
 
-        public static void Assert(bool condition)
-        {
-            if (!condition) Write(LogType.Assert, "Assertion failed", null);
-        }
-
-        public static void Assert(bool condition, object message)
-        {
-            if (!condition) Write(LogType.Assert, Text(message), null);
-        }
-
-        public static void Assert(bool condition, object message, Object context) { Assert(condition, message); }
-
-        public static void AssertFormat(bool condition, string format, params object[] args)
-        {
-            if (!condition) Write(LogType.Assert, string.Format(format, args), null);
-        }
-
         // Pauses the editor: nothing to pause here.
         public static void Break() { }
 
         public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
     }
 }

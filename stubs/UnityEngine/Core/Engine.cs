@@ -20,7 +20,7 @@ namespace StandIn
         public static List<string> LogLines { get { return s_logLines; } }
 
         // Application.Quit was called.
-        public static bool QuitRequested { get; set; }
+        public static bool QuitRequested { get; internal set; }
 
         // False once a quit went through (not cancelled).
         public static bool Running { get; internal set; }

@@ -215,39 +215,10 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            for (int i = 0; i < m_components.Count; i++)
-            {
-                Component c = m_components[i];
-                if (!c.m_destroyed && c.GetType().Name == type) return c;
-            }
-            return null;
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
             CollectComponents(typeof(T), list);
-            return list.ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            CollectComponents(typeof(T), results);
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> list = new List<Component>();
-            CollectComponents(type, list);
             return list.ToArray();
         }
 
@@ -266,8 +237,6 @@ namespace UnityEngine
         {
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         }
-
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
@@ -292,21 +261,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            CollectInChildren(typeof(T), includeInactive, results);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            List<Component> list = new List<Component>();
-            CollectInChildren(type, includeInactive, list);
-            return list.ToArray();
-        }
-
         void CollectInChildren<T>(Type type, bool includeInactive, List<T> list)
         {
             if (!includeInactive && !activeInHierarchy) return;
@@ -325,8 +279,6 @@ namespace UnityEngine
             return (T)(object)GetComponentInParent(typeof(T), includeInactive);
         }
 
-        public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
-
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
             Transform t = m_transform;
@@ -340,20 +292,6 @@ namespace UnityEngine
                 t = t.parent;
             }
             return null;
-        }
-
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<T> list = new List<T>();
-            Transform t = m_transform;
-            while (t != null)
-            {
-                if (includeInactive || t.gameObject.activeInHierarchy) t.gameObject.CollectComponents(typeof(T), list);
-                t = t.parent;
-            }
-            return list.ToArray();
         }
 
         // ---- finds ----
@@ -413,10 +351,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
         {
             bool received = Broadcast(methodName, parameter);
@@ -433,30 +367,6 @@ namespace UnityEngine
                 if (child.gameObject.Broadcast(methodName, parameter)) received = true;
             }
             return received;
-        }
-
-        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            Transform t = m_transform;
-            while (t != null)
-            {
-                if (t.gameObject.activeInHierarchy && Messages.SendToObject(t.gameObject, methodName, value, false)) received = true;
-                t = t.parent;
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
-        }
-
-        // For the physics stand-in: calls the method on every enabled MonoBehaviour of this object.
-        internal void InternalSendMessage(string method, object arg)
-        {
-            if (!activeInHierarchy) return;
-            Messages.SendToObject(this, method, arg, true);
         }
     }
 }

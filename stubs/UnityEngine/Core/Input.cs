@@ -20,23 +20,8 @@ namespace UnityEngine
 
     public static class Input
     {
-        public static bool GetKey(KeyCode key) { return StandIn.InputDevice.GetButton(key.ToString()); }
         public static bool GetKeyDown(KeyCode key) { return StandIn.InputDevice.GetButtonDown(key.ToString()); }
-        public static bool GetKeyUp(KeyCode key) { return StandIn.InputDevice.GetButtonUp(key.ToString()); }
-        public static bool GetKey(string name) { return StandIn.InputDevice.GetButton(name); }
-        public static bool GetKeyDown(string name) { return StandIn.InputDevice.GetButtonDown(name); }
-        public static bool GetKeyUp(string name) { return StandIn.InputDevice.GetButtonUp(name); }
         public static bool GetButton(string buttonName) { return StandIn.InputDevice.GetButton(buttonName); }
-        public static bool GetButtonDown(string buttonName) { return StandIn.InputDevice.GetButtonDown(buttonName); }
-        public static bool GetButtonUp(string buttonName) { return StandIn.InputDevice.GetButtonUp(buttonName); }
-        public static float GetAxis(string axisName) { return StandIn.InputDevice.GetAxis(axisName); }
-        public static float GetAxisRaw(string axisName) { return StandIn.InputDevice.GetAxis(axisName); }
-        public static bool GetMouseButton(int button) { return StandIn.InputDevice.GetButton("Mouse" + button); }
-        public static bool GetMouseButtonDown(int button) { return StandIn.InputDevice.GetButtonDown("Mouse" + button); }
-        public static bool GetMouseButtonUp(int button) { return StandIn.InputDevice.GetButtonUp("Mouse" + button); }
-        public static Vector3 mousePosition { get { return StandIn.InputDevice.MousePosition; } }
-        public static bool anyKey { get { return StandIn.InputDevice.AnyHeld; } }
-        public static bool anyKeyDown { get { return StandIn.InputDevice.AnyDown; } }
     }
 }
 
@@ -138,30 +123,6 @@ namespace StandIn
                 State s;
                 if (!s_states.TryGetValue(action, out s) || !s.held) return 0f;
                 return (float)(UnityEngine.Time.unscaledTime - s.pressStart);
-            }
-        }
-
-        internal static bool AnyHeld
-        {
-            get
-            {
-                lock (s_lock)
-                {
-                    foreach (State s in s_states.Values) if (s.held) return true;
-                    return false;
-                }
-            }
-        }
-
-        internal static bool AnyDown
-        {
-            get
-            {
-                lock (s_lock)
-                {
-                    foreach (State s in s_states.Values) if (s.down) return true;
-                    return false;
-                }
             }
         }
 

@@ -57,15 +57,6 @@ namespace UnityEngine
             return fallback;
         }
 
-        internal static bool HasMethod(Type type, string name)
-        {
-            foreach (MethodInfo m in Find(type, name))
-            {
-                if (m.GetParameters().Length == 0) return true;
-            }
-            return false;
-        }
-
         static object[] Args(MethodInfo m, object arg)
         {
             ParameterInfo[] ps = m.GetParameters();

@@ -135,11 +135,6 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj)
         {
-            DestroyImmediate(obj, false);
-        }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
             if (obj == null) return;
             if (obj is Transform)
             {
@@ -202,16 +197,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            List<Object> list = new List<Object>();
-            foreach (Object o in LiveSnapshot())
-            {
-                if (type.IsInstanceOfType(o) && IsFindable(o, false)) list.Add(o);
-            }
-            return list.ToArray();
-        }
-
         // Every live object of the type, including inactive ones and prefabs (Resources.FindObjectsOfTypeAll).
         internal static Object[] FindAllIncludingAssets(Type type)
         {
@@ -234,27 +219,6 @@ namespace UnityEngine
             return Cloner.CloneGameObject(original, null, true, st.position, st.rotation, false);
         }
 
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Instantiate(original, parent, false);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            CheckOriginal(original);
-            GameObject src = SourceObject(original);
-            if (src == null) return Cloner.CloneNonGameObject(original);
-            Transform st = src.transform;
-            if (instantiateInWorldSpace || parent == null)
-                return Cloner.CloneGameObject(original, parent, true, st.position, st.rotation, false);
-            return Cloner.CloneGameObject(original, parent, false, st.localPosition, st.localRotation, false);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Instantiate(original, position, rotation, null);
-        }
-
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
         {
             CheckOriginal(original);
@@ -266,16 +230,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Instantiate((Object)original);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, false);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object

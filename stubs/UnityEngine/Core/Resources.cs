@@ -60,8 +60,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
         public static Object Load(string path, Type systemTypeInstance)
@@ -163,8 +161,6 @@ namespace UnityEngine
             for (int i = 0; i < all.Length; i++) result[i] = (T)all[i];
             return result;
         }
-
-        public static Object[] FindObjectsOfTypeAll(Type type) { return Object.FindAllIncludingAssets(type); }
 
         public static AsyncOperation UnloadUnusedAssets()
         {

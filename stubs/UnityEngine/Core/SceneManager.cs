@@ -11,18 +11,7 @@ namespace UnityEngine
 
         public bool isDone { get; private set; }
         public float progress { get; internal set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone) value(this);
-                else m_completed += value;
-            }
-            remove { m_completed -= value; }
-        }
 
         internal void Complete()
         {
@@ -64,10 +53,6 @@ namespace UnityEngine.SceneManagement
         SceneManager.SceneData Data { get { return SceneManager.DataOf(m_Handle); } }
 
         public bool IsValid() { return Data != null; }
-
-        public string name { get { SceneManager.SceneData d = Data; return d != null ? d.name : null; } }
-
-        public string path { get { SceneManager.SceneData d = Data; return d != null ? d.path : null; } }
 
         public int buildIndex { get { SceneManager.SceneData d = Data; return d != null ? d.buildIndex : -1; } }
 
@@ -226,61 +211,13 @@ namespace UnityEngine.SceneManagement
 
         // ---- queries ----
 
-        public static int sceneCount { get { return s_loaded.Count; } }
-
-        public static int sceneCountInBuildSettings
-        {
-            get
-            {
-                int n = 0;
-                foreach (Registered r in s_registry) if (r.buildIndex >= 0) n++;
-                return n;
-            }
-        }
-
         public static Scene GetActiveScene() { return new Scene(s_active); }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            SceneData d = DataOf(scene.handle);
-            if (d == null || !d.loaded || d.handle == s_ddol) return false;
-            if (d.handle == s_active) return true;
-            Scene old = new Scene(s_active);
-            s_active = d.handle;
-            UnityAction<Scene, Scene> cb = activeSceneChanged;
-            if (cb != null) Safe(() => cb(old, scene));
-            return true;
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            if (index < 0 || index >= s_loaded.Count) throw new ArgumentException("Invalid scene index");
-            return new Scene(s_loaded[index].handle);
-        }
 
         public static Scene GetSceneByName(string name)
         {
             foreach (SceneData d in s_loaded)
             {
                 if (d.name == name || NameMatches(d.path, name)) return new Scene(d.handle);
-            }
-            return new Scene(0);
-        }
-
-        public static Scene GetSceneByPath(string scenePath)
-        {
-            foreach (SceneData d in s_loaded)
-            {
-                if (Normalize(d.path) == Normalize(scenePath)) return new Scene(d.handle);
-            }
-            return new Scene(0);
-        }
-
-        public static Scene GetSceneByBuildIndex(int buildIndex)
-        {
-            foreach (SceneData d in s_loaded)
-            {
-                if (d.buildIndex == buildIndex) return new Scene(d.handle);
             }
             return new Scene(0);
         }
@@ -311,19 +248,13 @@ namespace UnityEngine.SceneManagement
             return q.op;
         }
 
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { Queue(Resolve(sceneBuildIndex), mode, false); }
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(Resolve(sceneName), mode, false); }
 
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return Queue(Resolve(sceneBuildIndex), mode, true); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Queue(Resolve(sceneName), mode, true); }
 
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return Unload(GetSceneByBuildIndex(sceneBuildIndex)); }
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return Unload(GetSceneByName(sceneName)); }
-        public static AsyncOperation UnloadSceneAsync(Scene scene) { return Unload(scene); }
 
         static AsyncOperation Unload(Scene scene)
         {
@@ -403,7 +334,6 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single)
             {
                 s_active = scene.handle;
-                Time.LevelLoaded();
             }
             int previous = s_building;
             s_building = scene.handle;

@@ -5,7 +5,7 @@ namespace UnityEngine
     {
         internal const double FrameStep = 1.0 / 60.0;
 
-        static double s_time, s_unscaledTime, s_fixedTime, s_levelLoadTime;
+        static double s_time, s_unscaledTime, s_fixedTime;
         static float s_deltaTime = (float)FrameStep, s_unscaledDeltaTime = (float)FrameStep;
         static float s_timeScale = 1f;
         static float s_fixedDeltaTime = (float)FrameStep;
@@ -15,7 +15,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            s_time = s_unscaledTime = s_fixedTime = s_levelLoadTime = 0;
+            s_time = s_unscaledTime = s_fixedTime = 0;
             s_deltaTime = s_unscaledDeltaTime = (float)FrameStep;
             s_timeScale = 1f;
             s_fixedDeltaTime = (float)FrameStep;
@@ -63,13 +63,9 @@ namespace UnityEngine
 
         internal static void EndFixedStep() { s_inFixed = false; }
 
-        internal static void LevelLoaded() { s_levelLoadTime = s_time; }
-
         public static float deltaTime { get { return s_inFixed ? s_fixedDeltaTime : s_deltaTime; } }
 
         public static float unscaledDeltaTime { get { return s_inFixed ? (s_timeScale > 0f ? s_fixedDeltaTime / s_timeScale : 0f) : s_unscaledDeltaTime; } }
-
-        public static float smoothDeltaTime { get { return deltaTime; } }
 
         public static float time { get { return (float)timeAsDouble; } }
 
@@ -77,13 +73,7 @@ namespace UnityEngine
 
         public static float unscaledTime { get { return (float)s_unscaledTime; } }
 
-        public static float fixedTime { get { return (float)s_fixedTime; } }
-
-        public static float realtimeSinceStartup { get { return (float)s_unscaledTime; } }
-
         internal static double realtimeAsDouble { get { return s_unscaledTime; } }
-
-        public static float timeSinceLevelLoad { get { return (float)(s_time - s_levelLoadTime); } }
 
         public static int frameCount { get { return s_frameCount; } }
 
@@ -101,12 +91,6 @@ namespace UnityEngine
         {
             get { return s_fixedDeltaTime; }
             set { s_fixedDeltaTime = value < 0.0001f ? 0.0001f : value; }
-        }
-
-        public static float maximumDeltaTime
-        {
-            get { return s_maximumDeltaTime; }
-            set { s_maximumDeltaTime = value; }
         }
     }
 }

@@ -81,8 +81,6 @@ namespace UnityEngine
             m_Extents += new Vector3(amount, amount, amount);
         }
 
-        public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
-
         public Vector3 ClosestPoint(Vector3 point)
         {
             Vector3 lo = min, hi = max;
@@ -90,12 +88,6 @@ namespace UnityEngine
         }
 
         public float SqrDistance(Vector3 point) { return (ClosestPoint(point) - point).sqrMagnitude; }
-
-        public bool IntersectRay(Ray ray)
-        {
-            float distance;
-            return IntersectRay(ray, out distance);
-        }
 
         // Slab test; distance is where the ray enters the box (negative when it starts inside).
         public bool IntersectRay(Ray ray, out float distance)

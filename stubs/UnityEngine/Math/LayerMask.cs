@@ -53,13 +53,6 @@ namespace UnityEngine
             return -1;
         }
 
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= s_LayerNames.Length)
-                return "";
-            return s_LayerNames[layer] ?? "";
-        }
-
         public static int GetMask(params string[] layerNames)
         {
             if (layerNames == null)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Rect: an axis-aligned 2D rectangle (x, y, width, height) with its derived edges and tests.
+// Stand-in for Unity's Rect: an axis-aligned 2D rectangle (x, y, width, height) with its derived edges.
 using System;
 using System.Globalization;
 using Newtonsoft.Json;
@@ -15,17 +15,6 @@ namespace UnityEngine
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
         public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
-
-        public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) { return new Rect(xmin, ymin, xmax - xmin, ymax - ymin); }
-
-        [JsonIgnore]
-        public Vector2 position
-        {
-            get { return new Vector2(x, y); }
-            set { x = value.x; y = value.y; }
-        }
 
         [JsonIgnore]
         public Vector2 size
@@ -67,32 +56,6 @@ namespace UnityEngine
         {
             get { return Math.Max(y, y + height); }
             set { height = value - y; }
-        }
-
-        [JsonIgnore]
-        public Vector2 min
-        {
-            get { return new Vector2(xMin, yMin); }
-            set { xMin = value.x; yMin = value.y; }
-        }
-
-        [JsonIgnore]
-        public Vector2 max
-        {
-            get { return new Vector2(xMax, yMax); }
-            set { xMax = value.x; yMax = value.y; }
-        }
-
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public bool Contains(Vector3 point) { return Contains(new Vector2(point.x, point.y)); }
-
-        public bool Overlaps(Rect other)
-        {
-            return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
         }
 
         public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }

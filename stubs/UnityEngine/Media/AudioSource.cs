@@ -16,7 +16,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool playOnAwake = true;
         public bool loop;
-        public bool mute;
         public bool ignoreListenerPause;
         public float volume = 1f;
         public float pitch = 1f;
@@ -152,8 +151,6 @@ namespace UnityEngine
         int m_Channels = 1;
         int m_Frequency = 44100;
 
-        public int samples { get { return m_Samples; } }
-        public int channels { get { return m_Channels; } }
         public int frequency { get { return m_Frequency; } }
         public float length { get { return m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f; } }
 

@@ -34,12 +34,8 @@ namespace UnityEngine
         }
 
         public int index { get { return m_Index; } }
-        public bool isVisible { get { return m_IsVisible; } }
-        public bool wasVisible { get { return m_WasVisible; } }
-        public bool hasBecomeVisible { get { return m_IsVisible && !m_WasVisible; } }
         public bool hasBecomeInvisible { get { return !m_IsVisible && m_WasVisible; } }
         public int currentDistance { get { return m_CurrentDistance; } }
-        public int previousDistance { get { return m_PreviousDistance; } }
     }
 
     public class CullingGroup : IDisposable
@@ -52,7 +48,6 @@ namespace UnityEngine
         int m_Count;
         float[] m_Distances = new float[0];
         Transform m_ReferenceTransform;
-        Vector3 m_ReferencePoint;
         bool[] m_Visible = new bool[0];
         int[] m_Bands = new int[0];
 
@@ -104,16 +99,6 @@ namespace UnityEngine
             m_ReferenceTransform = transform;
         }
 
-        public void SetDistanceReferencePoint(Vector3 point)
-        {
-            m_ReferenceTransform = null;
-            m_ReferencePoint = point;
-        }
-
-        public bool IsVisible(int index) { return m_Visible[index]; }
-
-        public int GetDistance(int index) { return m_Bands[index]; }
-
         // Called by the player loop once per frame after LateUpdate.
         internal static void EngineUpdateAll()
         {
@@ -131,7 +116,7 @@ namespace UnityEngine
         void Evaluate()
         {
             if (m_Spheres == null) return;
-            Vector3 reference = m_ReferenceTransform != null ? m_ReferenceTransform.position : m_ReferencePoint;
+            Vector3 reference = m_ReferenceTransform != null ? m_ReferenceTransform.position : Vector3.zero;
             Plane[] planes = targetCamera != null ? GeometryUtility.CalculateFrustumPlanes(targetCamera) : null;
             int count = Mathf.Min(m_Count, m_Spheres.Length);
             for (int i = 0; i < count; i++)

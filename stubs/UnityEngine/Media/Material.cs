@@ -110,6 +110,5 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { properties.floats[Shader.PropertyToID(name)] = value; }
         public float GetFloat(string name) { return PropertyTable.Get(properties.floats, Shader.PropertyToID(name)); }
         public void SetVector(string name, Vector4 value) { properties.vectors[Shader.PropertyToID(name)] = value; }
-        public Vector4 GetVector(string name) { return PropertyTable.Get(properties.vectors, Shader.PropertyToID(name)); }
     }
 }

@@ -22,7 +22,6 @@ namespace UnityEngine
         [SerializeField] int m_Width;
         [SerializeField] int m_Height;
 
-        public FilterMode filterMode = FilterMode.Bilinear;
         public int anisoLevel = 1;
 
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
@@ -43,13 +42,6 @@ namespace UnityEngine
         public void SetPixel(int x, int y, Color color)
         {
             if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color;
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, width - 1);
-            y = Mathf.Clamp(y, 0, height - 1);
-            return m_Pixels[y * width + x];
         }
 
         public void Apply()

@@ -52,11 +52,6 @@ namespace UnityEngine
         public CollisionDetectionMode collisionDetectionMode { get; set; }
         public float sleepThreshold { get; set; } = 0.005f;
 
-        public void AddForce(Vector3 force)
-        {
-            AddForce(force, ForceMode.Force);
-        }
-
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (isKinematic) return;

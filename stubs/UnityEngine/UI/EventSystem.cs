@@ -169,11 +169,6 @@ namespace UnityEngine.EventSystems
         private float m_PrevX;
         private float m_PrevY;
 
-        public string horizontalAxis { get { return m_HorizontalAxis; } set { m_HorizontalAxis = value; } }
-        public string verticalAxis { get { return m_VerticalAxis; } set { m_VerticalAxis = value; } }
-        public string submitButton { get { return m_SubmitButton; } set { m_SubmitButton = value; } }
-        public string cancelButton { get { return m_CancelButton; } set { m_CancelButton = value; } }
-
         public override void Process()
         {
             EventSystem es = eventSystem;

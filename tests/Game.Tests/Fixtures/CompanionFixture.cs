@@ -110,12 +110,12 @@ namespace Game.Tests
             {
                 jail = new GameObject("Jail").transform;
                 jail.position = position;
-                Child(Child(jail, "Cage", Vector3.zero), "jailTransform", new Vector3(0f, 0f, 0.5f));
-                Child(jail, "jailOut", new Vector3(0f, 0f, 2f));
+                PlayerFixture.Child(PlayerFixture.Child(jail, "Cage", Vector3.zero), "jailTransform", new Vector3(0f, 0f, 0.5f));
+                PlayerFixture.Child(jail, "jailOut", new Vector3(0f, 0f, 2f));
                 var cp = new GameObject("Checkpoint") { tag = "Respawn" };
                 cp.transform.position = position + new Vector3(4f, 0f, 0f);
-                Child(cp.transform, "player", Vector3.zero);
-                Child(cp.transform, "arianna", new Vector3(0f, 0f, -1f));
+                PlayerFixture.Child(cp.transform, "player", Vector3.zero);
+                PlayerFixture.Child(cp.transform, "arianna", new Vector3(0f, 0f, -1f));
                 cp.AddComponent<JailLink>().nearestJail = jail;
                 checkpoint = cp.AddComponent<RespawnPoint>();
             });
@@ -136,15 +136,15 @@ namespace Game.Tests
             var agent = go.AddComponent<NavMeshAgent>();
             agent.speed = 0f;
 
-            Transform hips = Child(go.transform, "Hips", new Vector3(0f, 0.9f, 0f));
-            Child(hips, "GrabLeftHand", new Vector3(-0.2f, 0f, 0f));
-            Transform chest = Child(Child(hips, "Spine", new Vector3(0f, 0.2f, 0f)), "Chest", new Vector3(0f, 0.2f, 0f));
-            Child(chest, "GrabRightHand", new Vector3(0.2f, 0f, 0f));
-            Child(chest, "Head", new Vector3(0f, 0.3f, 0f));
+            Transform hips = PlayerFixture.Child(go.transform, "Hips", new Vector3(0f, 0.9f, 0f));
+            PlayerFixture.Child(hips, "GrabLeftHand", new Vector3(-0.2f, 0f, 0f));
+            Transform chest = PlayerFixture.Child(PlayerFixture.Child(hips, "Spine", new Vector3(0f, 0.2f, 0f)), "Chest", new Vector3(0f, 0.2f, 0f));
+            PlayerFixture.Child(chest, "GrabRightHand", new Vector3(0.2f, 0f, 0f));
+            PlayerFixture.Child(chest, "Head", new Vector3(0f, 0.3f, 0f));
 
             var sounds = go.AddComponent<AriannaSounds>();
-            sounds.spatialSource = Child(go.transform, "Voice", Vector3.up).gameObject.AddComponent<AudioSource>();
-            sounds.nonSpatialSource = Child(go.transform, "Scream", Vector3.up).gameObject.AddComponent<AudioSource>();
+            sounds.spatialSource = PlayerFixture.Child(go.transform, "Voice", Vector3.up).gameObject.AddComponent<AudioSource>();
+            sounds.nonSpatialSource = PlayerFixture.Child(go.transform, "Scream", Vector3.up).gameObject.AddComponent<AudioSource>();
             sounds.moaningClips = new[] { Clip("Moan") };
             sounds.breathlessness = new[] { Clip("Breath") };
             sounds.scream = new[] { Clip("Scream") };
@@ -161,7 +161,7 @@ namespace Game.Tests
             var dissolve = go.AddComponent<AriannaDissolve>();
             dissolve.fadeSpeed = 2f;
             dissolve.effectParticleSystem = Particles(go.transform, "DissolveFx", 0.5f);
-            var body = Child(go.transform, "Body", Vector3.zero).gameObject.AddComponent<SkinnedMeshRenderer>();
+            var body = PlayerFixture.Child(go.transform, "Body", Vector3.zero).gameObject.AddComponent<SkinnedMeshRenderer>();
             body.sharedMaterial = new Material((Shader)null) { name = "AriannaBody" };
             PlayerFixture.Set(dissolve, "renderers", new System.Collections.Generic.List<Renderer> { body });
 
@@ -171,7 +171,7 @@ namespace Game.Tests
             circle.dementorTimeFactor = 1f;
             circle.lifelessTimeFactor = 0.5f;
             circle.groundStunTime = 2f;
-            circle.blackHole = Child(go.transform, "BlackHole", Vector3.up).gameObject;
+            circle.blackHole = PlayerFixture.Child(go.transform, "BlackHole", Vector3.up).gameObject;
             circle.blackHole.AddComponent<EffectSettings>();
             circle.blackHole.SetActive(false);
 
@@ -209,7 +209,7 @@ namespace Game.Tests
             arianna.moveToCampfireDist = 5f;
             arianna.distanceBeforeFollow = 3f;
             arianna.maxLightGlobes = 3;
-            PlayerFixture.Set(arianna, "ariannaLightSource", Child(go.transform, "Light", Vector3.up).gameObject.AddComponent<Light>());
+            PlayerFixture.Set(arianna, "ariannaLightSource", PlayerFixture.Child(go.transform, "Light", Vector3.up).gameObject.AddComponent<Light>());
             PlayerFixture.Set(arianna, "lightIntensity", 2f);
             PlayerFixture.Set(arianna, "lightRange", 6f);
             arianna.maxHealth = 1;
@@ -267,7 +267,7 @@ namespace Game.Tests
         // A one-shot particle effect of the given duration, stopped until played.
         static ParticleSystem Particles(Transform parent, string name, float duration)
         {
-            var ps = Child(parent, name, Vector3.zero).gameObject.AddComponent<ParticleSystem>();
+            var ps = PlayerFixture.Child(parent, name, Vector3.zero).gameObject.AddComponent<ParticleSystem>();
             var main = ps.main;
             main.duration = duration;
             main.loop = false;
@@ -279,14 +279,6 @@ namespace Game.Tests
         static AudioClip Clip(string name)
         {
             return AudioClip.Create(name, 44100, 1, 44100, false);
-        }
-
-        static Transform Child(Transform parent, string name, Vector3 localPosition)
-        {
-            var t = new GameObject(name).transform;
-            t.SetParent(parent, false);
-            t.localPosition = localPosition;
-            return t;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using AI;
 using StandIn;
 using UnityEngine;
@@ -90,8 +89,8 @@ namespace Game.Tests.Fixtures
             {
                 GameObject go = Rig("Dementor", Vector3.zero);
                 var dementor = go.AddComponent<Dementor>();
-                Set(dementor, "vanishEffect", DeathEffect(go, "VanishParticles"));
-                Set(dementor, "deadEffect", DeathEffect(go, "LifeParticles"));
+                PlayerFixture.Set(dementor, "vanishEffect", DeathEffect(go, "VanishParticles"));
+                PlayerFixture.Set(dementor, "deadEffect", DeathEffect(go, "LifeParticles"));
                 dementor.maxHealth = 30;
                 dementor.chaseSpeed = 1.5f;
                 dementor.hpLife = 5f;
@@ -119,12 +118,12 @@ namespace Game.Tests.Fixtures
             go.AddComponent<Animator>().runtimeAnimatorController = Controller();
             go.AddComponent<vFootStepFromTexture>();
 
-            Child(go.transform, "Head", new Vector3(0f, 1.7f, 0f));
-            Child(Child(go.transform, "LeftHand", new Vector3(-0.4f, 1f, 0f)), "Weapons", Vector3.zero);
-            Sword(Child(Child(go.transform, "RightHand", new Vector3(0.4f, 1f, 0f)), "Weapons", Vector3.zero));
+            PlayerFixture.Child(go.transform, "Head", new Vector3(0f, 1.7f, 0f));
+            PlayerFixture.Child(PlayerFixture.Child(go.transform, "LeftHand", new Vector3(-0.4f, 1f, 0f)), "Weapons", Vector3.zero);
+            Sword(PlayerFixture.Child(PlayerFixture.Child(go.transform, "RightHand", new Vector3(0.4f, 1f, 0f)), "Weapons", Vector3.zero));
             go.AddComponent<iMeleeManager>();
             go.AddComponent<GroupBehavior>();
-            var body = Child(go.transform, "Body", Vector3.zero).gameObject.AddComponent<SkinnedMeshRenderer>();
+            var body = PlayerFixture.Child(go.transform, "Body", Vector3.zero).gameObject.AddComponent<SkinnedMeshRenderer>();
             body.sharedMaterial = new Material((Shader)null) { name = name + "Body" };
             return go;
         }
@@ -133,7 +132,7 @@ namespace Game.Tests.Fixtures
         // particles) drawn by a MultiParticlesMagnet.
         static EnemyDeathEffect DeathEffect(GameObject go, string particlesName)
         {
-            var particles = Child(go.transform, particlesName, Vector3.up).gameObject;
+            var particles = PlayerFixture.Child(go.transform, particlesName, Vector3.up).gameObject;
             var ps = particles.AddComponent<ParticleSystem>();
             var main = ps.main;
             main.loop = false;
@@ -148,7 +147,7 @@ namespace Game.Tests.Fixtures
             var death = go.AddComponent<EnemyDeathEffect>();
             death.effectParticleSystem = ps;
             death.fadeSpeed = 2f;
-            Set(death, "renderers", new List<Renderer> { go.transform.Find("Body").GetComponent<Renderer>() });
+            PlayerFixture.Set(death, "renderers", new List<Renderer> { go.transform.Find("Body").GetComponent<Renderer>() });
             return death;
         }
 
@@ -171,7 +170,7 @@ namespace Game.Tests.Fixtures
         }
 
         /// <summary>The pattern node the enemy's AIBehavior is running.</summary>
-        public static AIAction CurrentNode(AgentAI agent) => (AIAction)Field(agent.aiBehavior, "currentAction");
+        public static AIAction CurrentNode(AgentAI agent) => (AIAction)PlayerFixture.Get(agent.aiBehavior, "currentAction");
 
         /// <summary>The controller's move to the attack state that the MeleeAttack trigger asks for.</summary>
         public static void PlayAttack(Enemy enemy)
@@ -181,7 +180,7 @@ namespace Game.Tests.Fixtures
         }
 
         /// <summary>The enemy's serialized patrol state (its pathArea is scene data).</summary>
-        public static PatrolAction Patrol(Enemy enemy) => (PatrolAction)Field(enemy, "patrol");
+        public static PatrolAction Patrol(Enemy enemy) => (PatrolAction)PlayerFixture.Get(enemy, "patrol");
 
         /// <summary>
         /// The controller stand-in: Base Layer (Idle, Roll and Dash as the code plays them, Dead)
@@ -207,17 +206,9 @@ namespace Game.Tests.Fixtures
             return controller;
         }
 
-        static Transform Child(Transform parent, string name, Vector3 localPosition)
-        {
-            var t = new GameObject(name).transform;
-            t.SetParent(parent, false);
-            t.localPosition = localPosition;
-            return t;
-        }
-
         static void Sword(Transform handler)
         {
-            Transform sword = Child(handler, "Sword", Vector3.zero);
+            Transform sword = PlayerFixture.Child(handler, "Sword", Vector3.zero);
             sword.gameObject.AddComponent<BoxCollider>();
             sword.gameObject.AddComponent<Rigidbody>();
             var weapon = sword.gameObject.AddComponent<vMeleeWeapon>();
@@ -240,16 +231,6 @@ namespace Game.Tests.Fixtures
                 table.table[i] = value;
             }
             return table;
-        }
-
-        static object Field(object owner, string name)
-        {
-            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
-        static void Set(object owner, string name, object value)
-        {
-            owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
         }
     }
 }

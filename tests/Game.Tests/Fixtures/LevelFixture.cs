@@ -105,9 +105,9 @@ namespace Game.Tests
                 var loader = page.AddComponent<LevelLoader>();
                 loader.minTimeOnScreen = 1f;
                 loader.spinSpeed = 5f;
-                loader.loadingProgress = Child<Slider>(page.transform, "Progress");
-                loader.loadingIndicator = Child<Image>(page.transform, "Spinner");
-                Child<Text>(page.transform, "Text").text = "Loading";
+                loader.loadingProgress = HudFixture.Child<Slider>(page.transform, "Progress");
+                loader.loadingIndicator = HudFixture.Child<Image>(page.transform, "Spinner");
+                HudFixture.Child<Text>(page.transform, "Text").text = "Loading";
                 return page;
             });
         }
@@ -179,7 +179,7 @@ namespace Game.Tests
         {
             var canvas = new GameObject("Canvas");
             canvas.AddComponent<Canvas>();
-            var fadeImage = Child<Image>(canvas.transform, "Fade");
+            var fadeImage = HudFixture.Child<Image>(canvas.transform, "Fade");
             level.fade = canvas.AddComponent<CanvasFade>();
             level.fade.image = fadeImage;
             level.fade.fadeInTime = 0.5f;
@@ -193,16 +193,16 @@ namespace Game.Tests
             level.ui.pauseMenuPanel = new GameObject("Pause");
             level.ui.pauseMenuPanel.transform.SetParent(canvas.transform, false);
 
-            level.toast = Child<UIActionToast>(canvas.transform, "ActionToast");
-            PlayerFixture.Set(level.toast, "icon", Child<UIGameActionIcon>(level.toast.transform, "Icon"));
-            PlayerFixture.Set(level.toast, "message", Child<Text>(level.toast.transform, "Message"));
+            level.toast = HudFixture.Child<UIActionToast>(canvas.transform, "ActionToast");
+            PlayerFixture.Set(level.toast, "icon", HudFixture.Child<UIGameActionIcon>(level.toast.transform, "Icon"));
+            PlayerFixture.Set(level.toast, "message", HudFixture.Child<Text>(level.toast.transform, "Message"));
             level.toast.gameObject.SetActive(false);
             level.ui.actionToast = level.toast;
 
-            level.endCycle = Child<UIEndCycle>(canvas.transform, "EndCycle");
-            level.endCycle.rateMonitor = Child<SWP_HeartRateMonitor>(level.endCycle.transform, "Monitor");
-            level.endCycle.rawImage = Child<RawImage>(level.endCycle.transform, "Graph");
-            level.endCycle.cycleText = Child<Text>(level.endCycle.transform, "Cycle");
+            level.endCycle = HudFixture.Child<UIEndCycle>(canvas.transform, "EndCycle");
+            level.endCycle.rateMonitor = HudFixture.Child<SWP_HeartRateMonitor>(level.endCycle.transform, "Monitor");
+            level.endCycle.rawImage = HudFixture.Child<RawImage>(level.endCycle.transform, "Graph");
+            level.endCycle.cycleText = HudFixture.Child<Text>(level.endCycle.transform, "Cycle");
             level.endCycle.cycleText.text = "Cycle";
             level.endCycle.TextureWidth = 64;
             level.endCycle.TextureHeight = 32;
@@ -214,25 +214,25 @@ namespace Game.Tests
             level.ui.endCyclePanel = level.endCycle.gameObject;
             level.dead.uiTeseoDead = level.endCycle;
 
-            level.gameOver = Child<UIPermaDeath>(canvas.transform, "GameOver");
+            level.gameOver = HudFixture.Child<UIPermaDeath>(canvas.transform, "GameOver");
             level.gameOver.timeBeforeRestart = 1f;
             level.gameOver.timeBeforeRestart2 = 1f;
             level.gameOver.background = new GameObject("Background");
-            level.gameOver.gameOverText = Child<Text>(level.gameOver.transform, "GameOverText").gameObject;
+            level.gameOver.gameOverText = HudFixture.Child<Text>(level.gameOver.transform, "GameOverText").gameObject;
             level.gameOver.gameOverText.GetComponent<Text>().text = "Game over";
             level.gameOver.developerMessage = new GameObject("DeveloperMessage");
             level.gameOver.controls = new GameObject("Controls");
             foreach (var g in new[] { level.gameOver.background, level.gameOver.developerMessage, level.gameOver.controls })
                 g.transform.SetParent(level.gameOver.transform, false);
-            Child<Button>(level.gameOver.controls.transform, "MainMenu");
-            Child<Button>(level.gameOver.controls.transform, "Continue");
+            HudFixture.Child<Button>(level.gameOver.controls.transform, "MainMenu");
+            HudFixture.Child<Button>(level.gameOver.controls.transform, "Continue");
             level.ui.gameOverPanel = level.gameOver.gameObject;
 
             var chunkLoader = new GameObject("ChunkLoader").transform;
             chunkLoader.SetParent(canvas.transform, false);
-            Child<Text>(chunkLoader, "Loader").text = "Loading";
-            var tooltip = Child<RandomTooltip>(chunkLoader, "Tooltip");
-            tooltip.tooltips = new[] { Child<Text>(tooltip.transform, "Tip").gameObject };
+            HudFixture.Child<Text>(chunkLoader, "Loader").text = "Loading";
+            var tooltip = HudFixture.Child<RandomTooltip>(chunkLoader, "Tooltip");
+            tooltip.tooltips = new[] { HudFixture.Child<Text>(tooltip.transform, "Tip").gameObject };
             tooltip.tooltips[0].GetComponent<Text>().text = "A tip";
             chunkLoader.Find("Loader").gameObject.SetActive(false);
             tooltip.gameObject.SetActive(false);
@@ -246,14 +246,7 @@ namespace Game.Tests
         // A crow sequence: an empty Interactor under its own parent (DeadSystem moves the parent).
         static Interactor Crow(string name)
         {
-            return Child<Interactor>(new GameObject(name).transform, "Sequence");
-        }
-
-        static T Child<T>(Transform parent, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go.AddComponent<T>();
+            return HudFixture.Child<Interactor>(new GameObject(name).transform, "Sequence");
         }
     }
 }

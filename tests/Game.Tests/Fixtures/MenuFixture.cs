@@ -130,7 +130,7 @@ namespace Game.Tests
             Canvas = new GameObject("Menu").AddComponent<Canvas>();
             Manager = Canvas.gameObject.AddComponent<UIMainMenuManager>();
             var fade = Canvas.gameObject.AddComponent<CanvasFade>();
-            fade.image = Fade = Make<Image>(Canvas.transform, "Fade");
+            fade.image = Fade = HudFixture.Child<Image>(Canvas.transform, "Fade");
             var controls = Canvas.gameObject.AddComponent<ShowControlMapper>();
             controls.menuManager = Manager;
             controls.controlMapper = Mapper;
@@ -178,7 +178,7 @@ namespace Game.Tests
         void BuildCreate()
         {
             Create.helpBox = Label(Create.transform, "Choose a slot");
-            Create.slotGroup = Make<CanvasGroup>(Create.transform, "Slots");
+            Create.slotGroup = HudFixture.Child<CanvasGroup>(Create.transform, "Slots");
             Create.slots = Slots(Create.slotGroup.transform);
             Create.firstElementWithFocus = Create.slots[0];
 
@@ -202,7 +202,7 @@ namespace Game.Tests
 
         T Screen<T>(string name, UIMenuScreen back, UISounds sounds) where T : UIMenuScreen
         {
-            var screen = Make<T>(Canvas.transform, name);
+            var screen = HudFixture.Child<T>(Canvas.transform, name);
             screen.gameObject.AddComponent<CanvasGroup>();
             screen.back = back;
             screen.sounds = sounds;
@@ -216,25 +216,25 @@ namespace Game.Tests
             var slots = new UISaveSlot[3];
             for (int i = 0; i < 3; i++)
             {
-                var slot = slots[i] = Make<UISaveSlot>(parent, "Slot" + i);
-                slot.emptySlot = Make<RectTransform>(slot.transform, "Empty");
+                var slot = slots[i] = HudFixture.Child<UISaveSlot>(parent, "Slot" + i);
+                slot.emptySlot = HudFixture.Child<RectTransform>(slot.transform, "Empty");
                 Localized(slot.emptySlot, "#EMPTY");
-                var info = slot.slotInfo = Make<RectTransform>(slot.transform, "Info");
+                var info = slot.slotInfo = HudFixture.Child<RectTransform>(slot.transform, "Info");
                 slot.mode = Label(info, "");
                 slot.playTime = Label(info, "");
                 slot.numFragments = Label(info, "");
-                slot.checkpointImage = Make<RawImage>(info, "Checkpoint");
-                slot.diamondKey = Make<Image>(info, "Diamond");
-                slot.squareKey = Make<Image>(info, "Square");
-                slot.polygonKey = Make<Image>(info, "Polygon");
+                slot.checkpointImage = HudFixture.Child<RawImage>(info, "Checkpoint");
+                slot.diamondKey = HudFixture.Child<Image>(info, "Diamond");
+                slot.squareKey = HudFixture.Child<Image>(info, "Square");
+                slot.polygonKey = HudFixture.Child<Image>(info, "Polygon");
                 slot.echoes = new Graphic[GameConstants.ECHOES.Length];
                 for (int e = 0; e < slot.echoes.Length; e++)
                 {
-                    slot.echoes[e] = Make<Image>(info, "Echo" + e);
+                    slot.echoes[e] = HudFixture.Child<Image>(info, "Echo" + e);
                 }
-                slot.permadeath = Make<Image>(info, "Permadeath");
+                slot.permadeath = HudFixture.Child<Image>(info, "Permadeath");
                 Label(slot.permadeath.transform, "Permadeath");
-                slot.border = Make<Image>(slot.transform, "Border");
+                slot.border = HudFixture.Child<Image>(slot.transform, "Border");
                 slot.missingPowerColor = Color.gray;
             }
             for (int i = 0; i < 3; i++)
@@ -246,7 +246,7 @@ namespace Game.Tests
 
         static UICustomSlider Slider(Transform parent, string label, float min, float max)
         {
-            var slider = Make<UICustomSlider>(parent, label);
+            var slider = HudFixture.Child<UICustomSlider>(parent, label);
             slider.minValue = min;
             slider.maxValue = max;
             Label(slider.transform, label);
@@ -255,7 +255,7 @@ namespace Game.Tests
 
         static UISpinner Spinner(Transform parent, string label)
         {
-            var spinner = Make<UISpinner>(parent, label);
+            var spinner = HudFixture.Child<UISpinner>(parent, label);
             Label(spinner.transform, label);
             BootScene.SetField(spinner, "m_TextValue", Label(spinner.transform, ""));
             return spinner;
@@ -263,7 +263,7 @@ namespace Game.Tests
 
         static Button Button(Transform parent, string label, UnityEngine.Events.UnityAction onClick)
         {
-            var button = Make<Button>(parent, label);
+            var button = HudFixture.Child<Button>(parent, label);
             button.onClick.AddListener(onClick);
             button.gameObject.AddComponent<UIPlaySoundOnMove>().eventMask = UIPlaySoundOnMove.MoveMask.All;
             Label(button.transform, label);
@@ -299,7 +299,7 @@ namespace Game.Tests
 
         public static Text Label(Transform parent, string text)
         {
-            var label = Make<Text>(parent, "Text");
+            var label = HudFixture.Child<Text>(parent, "Text");
             label.text = text;
             return label;
         }
@@ -314,13 +314,6 @@ namespace Game.Tests
             return AudioClip.Create(name, 4410, 1, 44100, false);
         }
 
-        public static T Make<T>(Transform parent, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
-        }
-
         // ---- the intro scene (2) ----
 
         public UniversalMediaPlayer Media;
@@ -332,15 +325,15 @@ namespace Game.Tests
             Engine.RegisterScene(GameConstants.LVL_INTRO, "Intro", () =>
             {
                 var canvas = new GameObject("Intro").AddComponent<Canvas>();
-                var screen = Make<RawImage>(canvas.transform, "Screen");
-                intro.Media = Make<UniversalMediaPlayer>(canvas.transform, "Media");
+                var screen = HudFixture.Child<RawImage>(canvas.transform, "Screen");
+                intro.Media = HudFixture.Child<UniversalMediaPlayer>(canvas.transform, "Media");
                 intro.Media.Length = lengthMs;
                 intro.Media.RenderingObjects = new[] { screen.gameObject };
                 var video = intro.Media.gameObject.AddComponent<UIVideoPlayer>();
                 video.mediaPlayer = intro.Media;
                 video.skipActionId = "UISubmit";
                 video.skipBtnShowTime = 2f;
-                video.skipButton = Make<UIGameActionIcon>(canvas.transform, "Skip");
+                video.skipButton = HudFixture.Child<UIGameActionIcon>(canvas.transform, "Skip");
                 Label(video.skipButton.transform, "Skip");
                 video.subtitleRect = new GameObject("Subtitles");
                 video.subtitleRect.transform.SetParent(canvas.transform, false);
