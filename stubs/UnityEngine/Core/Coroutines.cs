@@ -170,7 +170,13 @@ namespace UnityEngine
                     if (child.m_finished) continue;
                     child.m_waiters.Add(c);
                 }
-                else if (y is IEnumerator && !(y is CustomYieldInstruction))
+                else if (y is CustomYieldInstruction)
+                {
+                    // Asked at once, as Unity runs a yielded enumerator's first step in the same frame:
+                    // a realtime wait counts from here.
+                    if (!((CustomYieldInstruction)y).keepWaiting) continue;
+                }
+                else if (y is IEnumerator)
                 {
                     Coroutine child = Start(c.m_owner, (IEnumerator)y, null);
                     if (child.m_finished) continue;
