@@ -19,8 +19,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BootShowsTheSplashesInTurnThenActivatesTheMenu()
+        public void BootShowsTheSplashesInTurnReadsTheSavedSlotsThenActivatesTheMenu()
         {
+            SaveFixture.NewNormalGame(2).Save();
+            Engine.Reset();
             var controller = Boot();
             var first = controller.splashList[0];
             var second = controller.splashList[1];
@@ -38,6 +40,8 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("MainMenuMarker"));
             Assert.Equal(GameConstants.LVL_MAINMENU, SceneManager.GetActiveScene().buildIndex);
             Assert.Equal(SaveManager.EResult.None, GameService.saveManager.result);
+            Assert.True(GameService.saveManager.IsValidSlot(2));
+            Assert.False(GameService.saveManager.HasDataInSlot(0));
         }
 
         [Fact]
