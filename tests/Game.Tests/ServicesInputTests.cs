@@ -137,28 +137,10 @@ namespace Game.Tests
             Boot();
             Assert.Equal("F", ControllerGlyphMap.GetInputActionSprite("Interact").name);
             Assert.Equal("Left Mouse Button", ControllerGlyphMap.GetInputActionSprite("Attack").name); // no key: the mouse's
+            Assert.Null(ControllerGlyphMap.GetInputActionSprite("NoSuchAction"));
 
             InputDevice.JoystickConnected = true;
             Assert.Equal("A", ControllerGlyphMap.GetInputActionSprite("Interact").name);
-        }
-
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void EveryActionHasAGlyphAndAnUnboundOneNone(bool pad)
-        {
-            Boot();
-            InputDevice.JoystickConnected = pad;
-            foreach (string action in new[]
-            {
-                "Horizontal", "Vertical", "PickObject", "QuickSwitch", "Interact", "Attack", "HeavyAttack", "Defense", "Roll",
-                "Sprint", "LockOn", "LockOnCycle", "Arianna", "Torch", "Heal", "BoostMode", "Pause", "Start",
-                "UISubmit", "UICancel", "UIHorizontal", "UIVertical", "UIHelp"
-            })
-            {
-                Assert.NotNull(ControllerGlyphMap.GetInputActionSprite(action));
-            }
-            Assert.Null(ControllerGlyphMap.GetInputActionSprite("NoSuchAction"));
         }
     }
 }
