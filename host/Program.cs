@@ -6,9 +6,9 @@ using StandIn;
 namespace Host
 {
     /// <summary>
-    /// The start: does the engine's part and no more. Registers the boot scene as build index 0,
-    /// loads it and runs frames until the game quits, printing the log and the screen whenever they
-    /// change. Standard input lines drive the input device (see README).
+    /// The start: does the engine's part and no more. Registers the boot scene as build index 0 and
+    /// the menu scene as build index 1, loads the boot scene and runs frames until the game quits,
+    /// printing the screen whenever it changes (the log is printed by Debug as it is written). Standard input lines drive the input device (see README).
     /// </summary>
     public static class Program
     {
@@ -29,14 +29,15 @@ namespace Host
 
             Engine.Reset();
             Engine.RegisterScene(GameConstants.LVL_LOADER, "Boot", () => BootScene.Build(true));
+            // The menu scene, which the boot preloads on its first frame: empty, as the licence check
+            // ends the run before it is activated.
+            Engine.RegisterScene(GameConstants.LVL_MAINMENU, "MainMenu", () => { });
             Engine.LoadScene(GameConstants.LVL_LOADER);
 
-            int printedLog = 0;
             string screen = null;
             bool quitShown = false;
             while (true)
             {
-                printedLog = PrintLog(printedLog);
                 if (Engine.QuitRequested && !quitShown)
                 {
                     quitShown = true;
@@ -73,19 +74,6 @@ namespace Host
                     Thread.Sleep(16);
                 }
             }
-        }
-
-        static int PrintLog(int printed)
-        {
-            var lines = Engine.LogLines;
-            lock (lines)
-            {
-                for (; printed < lines.Count; printed++)
-                {
-                    Console.WriteLine(lines[printed]);
-                }
-            }
-            return printed;
         }
 
         /// <summary>
