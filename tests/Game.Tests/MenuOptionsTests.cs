@@ -35,6 +35,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnOptionsScreenOpenedASecondTimeStaysOpenUntilItsOwnSubmit()
+        {
+            OpenOption(0);
+            Tap("UISubmit");
+            Assert.Contains("> Audio", ScreenReader.Read());
+
+            Tap("UISubmit");
+            Assert.DoesNotContain("> Audio", ScreenReader.Read());
+
+            Tap("UISubmit");
+            Assert.Contains("> Audio", ScreenReader.Read());
+        }
+
+        [Fact]
         public void TheGraphicsSettingsAreAppliedAndSavedOnSubmit()
         {
             var menu = OpenOption(1);

@@ -58,10 +58,12 @@ namespace StandIn
         }
 
         // Runs builder as a scene load does: the objects it makes wake (Awake, OnEnable) only once it has
-        // returned and their fields are set, in creation order.
+        // returned and their fields are set, in creation order; then the components it added to objects
+        // that were already awake.
         public static void Build(Action builder)
         {
             HashSet<GameObject> before = new HashSet<GameObject>(GameObject.RootList);
+            int registered = PlayerLoop.BehaviourCount;
             bool was = PlayerLoop.SuspendActivation;
             PlayerLoop.SuspendActivation = true;
             try
@@ -77,6 +79,7 @@ namespace StandIn
             {
                 if (!before.Contains(root) && root.activeSelf && !root.m_destroyed) PlayerLoop.ActivateHierarchy(root);
             }
+            PlayerLoop.WakeRegisteredSince(registered);
         }
 
         public static void RegisterScene(int buildIndex, string name, Action builder)

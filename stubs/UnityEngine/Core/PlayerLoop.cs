@@ -80,6 +80,18 @@ namespace UnityEngine
             }
         }
 
+        internal static int BehaviourCount { get { return s_behaviours.Count; } }
+
+        // Wakes the behaviours registered from index first on whose objects are active.
+        internal static void WakeRegisteredSince(int first)
+        {
+            for (int i = first; i < s_behaviours.Count; i++)
+            {
+                MonoBehaviour mb = s_behaviours[i];
+                if (!mb.m_destroyed && mb.gameObject != null && mb.gameObject.activeInHierarchy) AwakeAndEnable(mb);
+            }
+        }
+
         internal static void DeactivateHierarchy(GameObject go)
         {
             foreach (Component c in go.m_components.ToArray())
@@ -234,11 +246,13 @@ namespace UnityEngine
             }
         }
 
+        // Runs over the behaviours that were running and started when the pass began: one enabled
+        // during the pass gets the message from the next pass on, as in Unity.
         static void UpdatePass(string message)
         {
-            foreach (MonoBehaviour mb in s_behaviours.ToArray())
+            foreach (MonoBehaviour mb in s_behaviours.FindAll(b => !b.m_destroyed && b.m_running && b.m_started))
             {
-                if (mb.m_destroyed || !mb.m_running || !mb.m_started) continue;
+                if (mb.m_destroyed || !mb.m_running) continue;
                 Messages.CallLifecycle(mb, message);
             }
         }
