@@ -18,7 +18,7 @@ public class FuocoTempio : MonoBehaviour {
     }
 
     /// <summary>
-    /// Plays the interactor at most once, and never after a PlayerDeath event.
+    /// Plays the interactor at most once, and never between a PlayerDeath event and the Respawn.
     /// </summary>
     void CheckTags(GameObject other)
     {
@@ -31,9 +31,8 @@ public class FuocoTempio : MonoBehaviour {
 
     void Awake()
     {
-        // playerDead is cleared only here, so one death blocks the interactor for the rest of this
-        // object's life.
         EventDispatcher.AddListener(GameEvent.PlayerDeath, new UnityAction(OnPlayerDead));
+        EventDispatcher.AddListener(GameEvent.Respawn, new UnityAction(() => playerDead = false));
         playerDead = false;
     }
 

@@ -31,7 +31,7 @@ public class RandomInteractor : MonoBehaviour{
                             interactorList[random].Play();
                         }
                     }
-                    else
+                    else if (random > 0)
                     {
                         random--;
                         if (!interactorList[random].isPlaying)

@@ -8,23 +8,23 @@ public class SpecialAttackAI_effect : MonoBehaviour {
     public float duration;
 
     private int projectile;
-    Transform origin;
+    Vector3 origin;
 
     /// <summary>
     /// Activates a randomly chosen projectile from the list.
     /// </summary>
     public void StartSpecialAttack()
     {
-        projectile = UnityEngine.Random.Range(1, projectileList.Length);
+        projectile = UnityEngine.Random.Range(0, projectileList.Length);
         // Started by name, so StopCoroutine with the same string can stop it.
         StartCoroutine("SpawnProjectile");
     }
 
     IEnumerator SpawnProjectile()
     {
-        origin = projectileList[projectile].transform;
+        origin = projectileList[projectile].transform.position;
         projectileList[projectile].SetActive(true);
         yield return new WaitForSeconds(duration);
-        projectileList[projectile].transform.position = origin.position;
+        projectileList[projectile].transform.position = origin;
     }
 }

@@ -398,12 +398,12 @@ namespace Game.Tests
         [Theory]
         [InlineData(false, true)]
         [InlineData(true, false)]
-        public void TempleFireOnTheTaggedBodyPressesTheButtonOnceUnlessThePlayerHasDied(bool playerDied, bool pressed)
+        public void TempleFireOnTheTaggedBodyPressesTheButtonOnceButNotWhileThePlayerIsDead(bool playerDied, bool pressed)
         {
-            Arena();
             FuocoTempio fire = null;
             Engine.Build(() =>
             {
+                new GameObject("EventDispatcher").AddComponent<EventDispatcher>();
                 fire = new GameObject("TempleFire").AddComponent<FuocoTempio>();
                 fire.tagToDetect = "Torch";
                 fire.buttonInteractor = Act("Button", 1f);
@@ -417,7 +417,12 @@ namespace Game.Tests
             Assert.False(fire.buttonInteractor.isPlaying);
             fire.SendMessage("OnParticleCollision", torch);
             Assert.Equal(pressed, fire.buttonInteractor.isPlaying);
-            if (!pressed) return;
+            if (playerDied)
+            {
+                EventDispatcher.Notify(GameEvent.Respawn);
+                fire.SendMessage("OnParticleCollision", torch);
+                Assert.True(fire.buttonInteractor.isPlaying);
+            }
             Step(70);
             fire.SendMessage("OnParticleCollision", torch);
             Assert.False(fire.buttonInteractor.isPlaying);

@@ -67,7 +67,9 @@ namespace Game.Tests
                 heal.duration = 1f;
                 heal.particles = Particles(e, "Heal");
                 heal.audioSource = e.gameObject.AddComponent<AudioSource>();
-                e.gameObject.AddComponent<SpecialAttackAI_effect>().projectileList = new[] { Off("Orb0"), Off("Orb1") };
+                var special = e.gameObject.AddComponent<SpecialAttackAI_effect>();
+                special.projectileList = new[] { Off("Orb0") };
+                special.duration = 0.5f;
                 var spawn = e.gameObject.AddComponent<SpawnAttackAI_effect>();
                 spawn.spawnsOnceElements = new[] { Off("Guard") };
                 spawn.spawnEffect = Off("Portal");
@@ -83,12 +85,15 @@ namespace Game.Tests
             Assert.True(enemy.GetComponent<BoostAttackAI_effect>().particleBoost.isPlaying);
             Assert.Equal(70, enemy.currentHealth);
             Assert.Equal(0f, enemy.bleeding.duration);
-            Assert.True(enemy.GetComponent<SpecialAttackAI_effect>().projectileList[1].activeSelf);
+            var orb = enemy.GetComponent<SpecialAttackAI_effect>().projectileList[0];
+            Assert.True(orb.activeSelf);
+            orb.transform.position += new Vector3(0f, 0f, 5f);
             Assert.True(enemy.GetComponent<SpawnAttackAI_effect>().spawnsOnceElements[0].activeSelf);
             Assert.True(enemy.GetComponent<SpawnAttackAI_effect>().spawnEffect.activeSelf);
             Assert.True(enemy.GetComponent<PlayInteractor>().interactorToPlay.isPlaying);
 
             StepSeconds(0.6f);
+            Assert.Equal(Vector3.zero, orb.transform.position);
             enemy.animator.Play("PowerUp");
             Step(2);
             Assert.Equal(70, enemy.currentHealth);
@@ -199,6 +204,19 @@ namespace Game.Tests
             enemy.animator.Play("Wait");
             Step(1);
             Assert.False(enemy.animator.GetBool("isWait"));
+        }
+
+        [Fact]
+        public void ARandomStateWithOneInteractorCanBeEnteredAgainWhileItPlays()
+        {
+            var enemy = Caster(e => e.gameObject.AddComponent<RandomInteractor>().interactorList = new[] { Act("Bolt", 2f) },
+                ("Storm", Behaviour<RandomInteractorAIBehavior>()));
+
+            enemy.animator.Play("Storm");
+            StepSeconds(0.6f);
+            enemy.animator.Play("Storm");
+            Step(1);
+            NoExceptions();
         }
 
         [Fact]
