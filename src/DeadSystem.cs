@@ -51,10 +51,10 @@ public class DeadSystem : MonoBehaviour
         // Only a companion that is not lifeless can be revived; a lifeless one dying ends the run.
         if (!Arianna.current.lifeless)
         {
-            SetAriannaRespawnAndShowBubble(false);
             // Records in the progression variables whether a respawn is pending, using the flag
             // set just before.
             GameController.instance.Progression.variables.Set("AriannaIsDead", GameController.instance.Progression.RespawnArianna);
+            SetAriannaRespawnAndShowBubble(false);
             StartCoroutine(PlayDeadButterflies());
         }
         else

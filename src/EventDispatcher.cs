@@ -37,9 +37,6 @@ public class EventDispatcher : MonoBehaviour
 
 	public static void AddListener(GameEvent eventType, UnityAction eventHandler)
 	{
-		// A listener woken before the dispatcher (Awake order within a scene is not set) wakes it first.
-		EventDispatcher sleeping = s_instance == null ? FindObjectOfType<EventDispatcher>() : null;
-		if (sleeping != null) sleeping.Awake();
 		if (s_instance != null)
 			s_instance._AddListener(eventType, eventHandler);
 	}

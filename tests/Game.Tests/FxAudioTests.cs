@@ -10,21 +10,6 @@ namespace Game.Tests
     /// <summary>Pooled sounds, the mixer, the ambience stack, the sound hooks and the distance culling of scene sources.</summary>
     public class FxAudioTests : TestBase
     {
-        // The player only as the range check reads it: a Player-tagged object whose Teseo has woken (and does nothing else).
-        internal static Teseo Listener(Vector3 at)
-        {
-            Teseo teseo = null;
-            Engine.Build(() =>
-            {
-                var go = new GameObject("Player") { tag = "Player" };
-                go.transform.position = at;
-                teseo = go.AddComponent<Teseo>();
-                teseo.enabled = false;
-                teseo.cachedTransform = go.transform;
-            });
-            return teseo;
-        }
-
         internal static AudioTag Tag(string name, float maxDistance = 20f, int maxInstances = 0, bool is2D = false)
         {
             var tag = ScriptableObject.CreateInstance<AudioTag>();
@@ -60,7 +45,7 @@ namespace Game.Tests
         [Fact]
         public void PlaySoundPlaysAPooledSourceSetUpFromItsTagAndReturnsItWhenTheClipEnds()
         {
-            Listener(Vector3.zero);
+            PlayerFixture.Spawn(Vector3.zero);
             var tag = Tag("Steps");
             Manager(tag);
             var clip = Clip("step");
@@ -84,7 +69,7 @@ namespace Game.Tests
         [Fact]
         public void StoppingTheHandleFreesItsSourceForTheNextSound()
         {
-            Listener(Vector3.zero);
+            PlayerFixture.Spawn(Vector3.zero);
             var tag = Tag("Steps");
             Manager(tag);
             var sound = AudioManager.PlaySound(Clip("long", 10f), tag, Vector3.zero);
@@ -103,7 +88,7 @@ namespace Game.Tests
         [InlineData(true, 100f, true)]
         public void A3DSoundStartsOnlyWithinItsMaxDistancePlusTheBufferFromThePlayer(bool is2D, float distance, bool plays)
         {
-            Listener(new Vector3(0f, 0f, 10f));
+            PlayerFixture.Spawn(new Vector3(0f, 0f, 10f));
             var tag = Tag("Hit", maxDistance: 20f, is2D: is2D);
             Manager(tag);
 
@@ -116,7 +101,7 @@ namespace Game.Tests
         [Fact]
         public void ATagPlaysAtMostItsInstanceLimitAtOnce()
         {
-            Listener(Vector3.zero);
+            PlayerFixture.Spawn(Vector3.zero);
             var tag = Tag("Bell", maxInstances: 1);
             Manager(tag);
 
@@ -130,7 +115,7 @@ namespace Game.Tests
         [Fact]
         public void APrefabSoundPlaysTheClipOfItsOwnSourceAndReturnsToThePrefabPool()
         {
-            Listener(Vector3.zero);
+            PlayerFixture.Spawn(Vector3.zero);
             var tag = Tag("Roar", maxInstances: 2);
             Manager(tag);
             var clip = Clip("roar");
@@ -156,7 +141,7 @@ namespace Game.Tests
         [Fact]
         public void PlaySoundByHashFindsTheTagAndAnUnknownHashIsRefused()
         {
-            Listener(Vector3.zero);
+            PlayerFixture.Spawn(Vector3.zero);
             var tag = Tag("Voice", is2D: true);
             Manager(tag);
 
@@ -220,7 +205,7 @@ namespace Game.Tests
         [Fact]
         public void ACullableSourcePlaysThroughTheManagerAtItsPlaceUntilStopped()
         {
-            Listener(Vector3.zero);
+            PlayerFixture.Spawn(Vector3.zero);
             var tag = Tag("Fire");
             Manager(tag);
             CullableAudioSource fire = null;
@@ -248,7 +233,7 @@ namespace Game.Tests
         [Fact]
         public void SoundHooksPlayTheCharacterClipsOnTheirSourceOrElseThroughTheManager()
         {
-            Listener(Vector3.zero);
+            PlayerFixture.Spawn(Vector3.zero);
             var tag = Tag("Body");
             Manager(tag);
             var clips = ScriptableObject.CreateInstance<CharacterClips>();
@@ -366,7 +351,7 @@ namespace Game.Tests
         [Fact]
         public void SectorSourcesAreMutedAndUnmutedByTheirDistanceBandFromThePlayer()
         {
-            var player = Listener(Vector3.zero).transform;
+            var player = PlayerFixture.Spawn(Vector3.zero).transform;
             Manager();
             var (near, midSmall, midLarge, far) = CullingScene(player);
 
@@ -381,7 +366,7 @@ namespace Game.Tests
         [Fact]
         public void SourcesLeavingTheCameraViewAreMuted()
         {
-            var player = Listener(Vector3.zero).transform;
+            var player = PlayerFixture.Spawn(Vector3.zero).transform;
             Manager();
             var (near, _, _, _) = CullingScene(player);
             Step();

@@ -98,7 +98,7 @@ namespace Game.Tests
         [Fact]
         public void TestAudioPlaysOnItsSourceOnceOrThroughTheManagerEveryFrame()
         {
-            FxAudioTests.Listener(Vector3.zero);
+            PlayerFixture.Spawn(Vector3.zero);
             var tag = FxAudioTests.Tag("Test");
             FxAudioTests.Manager(tag);
             TestAudio direct = null, pooled = null;

@@ -33,16 +33,15 @@ namespace Game.Tests
     /// <summary>CharacterHud: stamina, oil, the weapons in hand, the interact and pickup prompts.</summary>
     public class HudCharacterTests : HudTestBase
     {
-        // The player standing ready, then the HUD with the event hub built after it (its listeners come first) and the
-        // event system.
+        // The player standing ready, then the event hub, the HUD and the event system.
         static (Teseo, CharacterHud) PlayerWithHud()
         {
             var player = PlayerFixture.Spawn(Vector3.zero);
             CharacterHud hud = null;
             Engine.Build(() =>
             {
-                hud = HudFixture.Hud();
                 new GameObject("EventDispatcher").AddComponent<EventDispatcher>();
+                hud = HudFixture.Hud();
                 new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             });
             Step(1);
@@ -172,12 +171,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheInventoryOpensOnItsEventOverAHudWokenBeforeTheEventHubAndClosesIntoPlay()
+        public void TheInventoryOpensOnItsEventOverTheHudAndClosesIntoPlay()
         {
             var player = PlayerFixture.Spawn(Vector3.zero);
             UIController ui = null;
             Engine.Build(() =>
             {
+                new GameObject("EventDispatcher").AddComponent<EventDispatcher>();
                 ui = HudFixture.Child<UIController>(null, "Canvas");
                 ui.gameObject.AddComponent<Canvas>();
                 ui.hud = HudFixture.Hud(ui.transform);
@@ -191,7 +191,6 @@ namespace Game.Tests
                 HudFixture.Label(ui.changeWeapon.transform, "Inventory");
                 ui.pauseMenuPanel = Panel("Pause");
                 ui.gameOverPanel = Panel("GameOver");
-                new GameObject("EventDispatcher").AddComponent<EventDispatcher>();
                 new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             });
             Step(1);

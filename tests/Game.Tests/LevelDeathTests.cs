@@ -131,7 +131,10 @@ namespace Game.Tests
             LevelFixture.Services();
             var level = LevelFixture.Start();
             Assert.False(level.manager.Progression.RespawnArianna);
-            EventDispatcher.Notify(GameEvent.AriannaDead);
+            level.companion.TakeDamage(new Damage { value = 1, attackID = 1 });
+            Step(1);
+            level.companion.animator.Play("Dead"); // the controller's transition on the Dead parameter
+            StepSeconds(2.2f);
             Assert.True(level.manager.Progression.RespawnArianna);
             Assert.True(level.manager.GetGlobalVariable("AriannaIsDead").BoolValue);
         }

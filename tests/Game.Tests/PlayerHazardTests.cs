@@ -136,7 +136,7 @@ namespace Game.Tests
         [Fact]
         public void AnAreaThatWaitsForBothCharactersOpensOnlyWhileBothAreInside()
         {
-            var player = PlayerFixture.Spawn(Vector3.zero);
+            var player = CompanionFixture.SpawnWithPlayer().companion;
             GameController.instance.GetLevelVariables().Set("BothInside", false);
             var door = new GameObject("Door");
             door.SetActive(false);

@@ -97,15 +97,8 @@ namespace Game.Tests
         {
             var companion = player.companion;
             companion.transform.position = new Vector3(0f, 0f, 0.5f);
-            PlayerFixture.Set(companion, "lifeless", true);
-            PlayerFixture.Set(companion, "lifelessTimer", 1f);
-            companion.lifelessTime = 10f;
-            var controller = new RuntimeAnimatorController();
-            controller.states.Add(new AnimatorStateDefinition { name = "LifelessOnGround", tag = "Grounded", loop = true });
-            controller.states.Add(new AnimatorStateDefinition { name = "Carried", loop = true });
-            companion.animator.runtimeAnimatorController = controller;
-            companion.animator.enabled = true;
-            Engine.Step(70);
+            companion.SetLifeless();
+            StepSeconds(2.2f);
             return companion;
         }
 

@@ -39,13 +39,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AListenerThatWakesBeforeTheDispatcherIsKept()
+        public void AListenerThatWakesAfterTheDispatcherIsKept()
         {
             FuocoTempio fire = null;
             Engine.Build(() =>
             {
-                fire = Make<FuocoTempio>(); // registers for PlayerDeath in its Awake
                 Make<EventDispatcher>("Services");
+                fire = Make<FuocoTempio>(); // registers for PlayerDeath in its Awake
             });
 
             EventDispatcher.Notify(GameEvent.PlayerDeath);
