@@ -146,7 +146,7 @@ public class AIDirector : MonoBehaviour
       }
       if (enemy.isActiveAndEnabled)
       {
-        enemy.lastUpdate = 0f;
+        enemy.lastUpdate = lastUpdateTick;
         enemy.nextUpdate = lastUpdateTick;
         farEnemies.Add(enemy);
         enemy.manualUpdate = true;
@@ -210,6 +210,7 @@ public class AIDirector : MonoBehaviour
       else
       {
         // A reactivated enemy rejoins the far group due immediately.
+        inactives[index1].lastUpdate = lastUpdateTick;
         inactives[index1].nextUpdate = lastUpdateTick;
         farEnemies.Add(inactives[index1]);
         inactives.RemoveAt(index1);

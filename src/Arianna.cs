@@ -808,9 +808,7 @@ public class Arianna : vCharacter, IHitHandler
         respawnPoint = null;
         lifeless = true;
 
-        // Always true here, since ResetVariables has zeroed lifelessTimer, so the saved value is
-        // never restored.
-        if (lifelessTimer <= 0)
+        if (timer <= 0)
         {
             lifelessTimer = lifelessTime;
         }

@@ -241,10 +241,11 @@ public class BossBattleFinal : MonoBehaviour
 
     private void EndPhase()
     {
-        // Clearing both flags lets the next phase start its interactor and its first volley at
+        // Clearing the flags lets the next phase start its interactor and its first volley at
         // once.
         startInteractor = false;
         shooting = false;
+        shooting2 = false;
 
         if (Phase == 1)
         {

@@ -100,9 +100,8 @@ public class Damage
 		{
 			return immunity <= 0 || RandomUtils.D100() > immunity;
 		}
-		// Both comparisons are strict: a roll equal to probability fails, and one equal to
-		// immunity is resisted.
-		if (RandomUtils.D100() < probability)
+		// A roll equal to probability succeeds, and one equal to immunity is resisted.
+		if (RandomUtils.D100() <= probability)
 		{
 			return immunity <= 0 || RandomUtils.D100() > immunity;
 		}

@@ -44,10 +44,6 @@ public class DementorChase : IAIState
     {
         context.agentAI.aiBehavior.Behave(context);
 
-        // The timer counts down here and again in the strafe branch, so strafe timers run at
-        // double speed.
-        strafeSwapeFrequency -= Time.deltaTime;
-
         if (context.agentAI.inAttack)
         {
             return;

@@ -5,6 +5,7 @@ public class GotoAction : AriannaAction
 {
   public override void OnEnter(Arianna arianna)
   {
+    arianna.agent.stoppingDistance = arianna.moveToStopDistance;
   }
 
   public override void OnExit(Arianna arianna)

@@ -73,15 +73,15 @@ public class LookAtTarget
         
         var dist = diff.sqrMagnitude;
 
-        // With a target, dist is always 1, so the weight eases toward 0; with no target it eases
-        // toward 1, while lookAtPos keeps its last value.
+        // With a target, dist is always 1, so the weight eases toward 1; with no target it eases
+        // toward 0, while lookAtPos keeps its last value.
         if (dist > 0 && dist < 20)
         {
-            _currentHeadWeight = Mathf.Lerp(_currentHeadWeight, 0, Time.deltaTime * 2.0f);
+            _currentHeadWeight = Mathf.Lerp(_currentHeadWeight, 1, Time.deltaTime * 2.0f);
         }
         else
         {
-            _currentHeadWeight = Mathf.Lerp(_currentHeadWeight, 1, Time.deltaTime * 2.0f);
+            _currentHeadWeight = Mathf.Lerp(_currentHeadWeight, 0, Time.deltaTime * 2.0f);
         }
 
         // If the angle is OK set LookAt towards target

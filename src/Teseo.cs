@@ -363,16 +363,15 @@ public class Teseo : vThirdPersonAnimator, IHitHandler
 
    #region player health and stamina
    /// <summary>
-   /// Health is refilled to the new maximum before the cap. Above 25 the maximum is clamped
-   /// afterwards, so current health can stay above the clamped maximum.
+   /// Health is refilled to the new maximum after the cap, which clamps the maximum to 25.
    /// </summary>
    internal void UpdateMaxHp()
    {
       maxHealth = maxBaseHp + blackMedallion.CurrentLevel;
-      currentHealth = maxHealth;
 
       if (maxHealth > 25)
          maxHealth = 25;
+      currentHealth = maxHealth;
    }
 
    /// <summary>

@@ -106,7 +106,7 @@ namespace Game.Tests
             Assert.Equal(before == "jailed", arianna.InJail);
             Assert.Equal(before == "lifeless", arianna.CanInteractWithLight());
             Assert.Equal(before == "dead", arianna.IsState(AriannaState.Follow));
-            Assert.Equal(2f, arianna.GetComponentInChildren<Light>().intensity, 2);
+            Assert.Equal(before == "lifeless" ? 1.4f : 2f, arianna.GetComponentInChildren<Light>().intensity, 2);
             Assert.Equal(savedState, GameController.instance.Progression.AriannaState);
         }
 

@@ -127,6 +127,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OutsideACutsceneAGotoPointWalksHerToItsSpotAndSheFollowsAgainOnArrival()
+        {
+            Arianna arianna = CompanionFixture.SpawnWithPlayer();
+            GotoPoint point = null;
+            Engine.Build(() =>
+            {
+                point = Make<GotoPoint>();
+                point.destination = new GameObject("Spot").transform;
+                point.destination.position = new Vector3(4f, 0f, -2f);
+                point.arianna = arianna;
+                point.safeCheck = 20f;
+            });
+
+            point.SendMessage("startGoto");
+            StepSeconds(5f);
+            Assert.True(arianna.IsState(AriannaState.Follow));
+            Assert.False(arianna.immunity);
+        }
+
+        [Fact]
         public void TappingTheButtonMakesHerStayAndTappingAgainMakesHerFollow()
         {
             Arianna arianna = CompanionFixture.SpawnWithPlayer();

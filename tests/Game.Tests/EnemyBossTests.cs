@@ -185,8 +185,10 @@ namespace Game.Tests
             Step(2);
             Hit(boss, 3);
             Step(2);
+            Hit(boss, 3);
+            StepSeconds(0.55f); // the quake is over and the ice shots are due
             Hit(boss, 1);
-            Assert.Equal(2, boss.Phase);
+            Assert.Equal(3, boss.Phase);
 
             LevelFixture.Kill(level.player);
             Assert.Equal(1, boss.Phase);
@@ -198,6 +200,14 @@ namespace Game.Tests
 
             StepSeconds(5f);
             Assert.True(returned.activeSelf);
+
+            // The retry's third phase fires its ice shots again.
+            boss.StartBossFight();
+            Hit(boss, 3);
+            Step(2);
+            Hit(boss, 3);
+            StepSeconds(1f);
+            Assert.Equal(2, Count("IceShot"));
             NoExceptions();
         }
 

@@ -137,14 +137,18 @@ namespace Game.Tests
         public void ACriticalHitMultipliesTheDamageAndBleedingDrainsHealthUnlessImmune(int immuneToBleeding, int healthAfter)
         {
             var (player, enemy) = Duel(configure: e => e.immuneToBleeding = immuneToBleeding);
-            enemy.TakeDamage(Hit(player, 1, attack: a => a.activateCritical = true, abilities: s =>
+            UnityEngine.Random.InitState(5);
+            int roll = RandomUtils.D100(); // the critical roll to come: a chance equal to it hits
+            var hit = Hit(player, 1, attack: a => a.activateCritical = true, abilities: s =>
             {
-                s.criticalHit = 100;
+                s.criticalHit = roll;
                 s.criticalHitDamageMultiplier = 2f;
                 s.bleeding = 100;
                 s.bleedingDuration = 1f;
                 s.bleedingHpRate = 0.2f;
-            }));
+            });
+            UnityEngine.Random.InitState(5);
+            enemy.TakeDamage(hit);
             Assert.Equal(80, enemy.currentHealth);
 
             StepSeconds(1.5f);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using AI;
 using Game.Tests.Fixtures;
@@ -137,6 +138,31 @@ namespace Game.Tests
             Assert.NotSame(first, second);
             Assert.Equal(0, DementorSpawnerAroundObject.instance.numDementorsAround);
             NoExceptions();
+        }
+
+        [Fact]
+        public void AStrafingDementorChangesSidesNoSoonerThanItsSwapTime()
+        {
+            Companion(new Vector3(0f, 0f, -2f)).SetImmunity(); // immune, she is circled but not taken
+            var at = new GameObject("SpawnAt").transform;
+            at.position = new Vector3(0f, 0f, -5f);
+            DementorSpawnerAroundObject.instance.Spawn(0f, at, DementorSpawnerAroundObject.instance);
+            Step(3);
+            var dementor = Assert.Single(Dementors());
+            var chase = (DementorChase)PlayerFixture.Get(dementor, "chaseBehavior");
+            chase.minStrafeSwape = chase.maxStrafeSwape = 3f;
+
+            var changes = new List<int>();
+            float side = 0f;
+            for (int frame = 0; frame < 1800; frame++)
+            {
+                Step(1);
+                float now = Mathf.Sign(Vector3.Dot(dementor.agent.destination - dementor.transform.position, dementor.transform.right));
+                if (side != 0f && now != side) changes.Add(frame);
+                side = now;
+            }
+            Assert.NotEmpty(changes.Skip(1));
+            Assert.All(changes.Zip(changes.Skip(1), (a, b) => b - a), gap => Assert.True(gap >= 179)); // 3 s, less a frame
         }
 
         [Fact]

@@ -56,11 +56,19 @@ namespace Game.Tests
             var defense = Node<Defense>(n => n.duration = 10f);
             var pause = Node<Pause>(n => n.duration = 1f, defense);
             var enemy = Build(new Vector3(0f, 0f, 6f), Pattern(pause, defense), e => e.chaseSpeed = 0f);
+            StepSeconds(2f); // the level starts a while into the run
             StartDirector();
 
             StepSeconds(0.8f);
             Assert.Same(pause, CurrentNode(enemy));
             StepSeconds(0.4f);
+            Assert.Same(defense, CurrentNode(enemy));
+
+            // Switched off for longer than the defense lasts, it goes on from where it was.
+            enemy.gameObject.SetActive(false);
+            StepSeconds(10f);
+            enemy.gameObject.SetActive(true);
+            StepSeconds(0.5f);
             Assert.Same(defense, CurrentNode(enemy));
         }
 

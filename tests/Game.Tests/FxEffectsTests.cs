@@ -398,6 +398,7 @@ namespace Game.Tests
         {
             var look = new LookAtTarget();
             PlayerFixture.Set(look, "lookAtDistance", 2f);
+            PlayerFixture.Set(look, "lookAtTargetWeight", 1f);
             PlayerFixture.Set(look, "minAngle", new Vector2(-30f, -45f));
             PlayerFixture.Set(look, "maxAngle", new Vector2(30f, 45f));
             var body = Make<Animator>("Body");
@@ -409,12 +410,17 @@ namespace Game.Tests
             target.position = new Vector3(10f, 1.6f, 0f);
 
             look.SetLookAtTarget(target);
-            look.OnAnimatorIK(body);
+            for (int i = 0; i < 180; i++) // 3 s of frames
+            {
+                Step();
+                look.OnAnimatorIK(body);
+            }
 
             var at = (Vector3)PlayerFixture.Get(body, "m_lookAtPosition");
             Assert.Equal(x, at.x, 2);
             Assert.Equal(1.6f, at.y, 2);
             Assert.Equal(z, at.z, 2);
+            Assert.InRange((float)PlayerFixture.Get(body, "m_lookAtWeight"), 0.99f, 1f);
         }
 
         [Fact]

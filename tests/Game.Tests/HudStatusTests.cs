@@ -163,7 +163,7 @@ namespace Game.Tests
     public class HudCompanionTests : HudTestBase
     {
         [Fact]
-        public void TheHeartMonitorShowsWhileTheCompanionIsLifelessBeatingFasterAsHerTimeRunsOutAndStartsOverOnRespawn()
+        public void TheHeartMonitorShowsWhileTheCompanionIsLifelessBeatingFasterAsHerTimeRunsOutAndKeepsItsPaceOnRespawn()
         {
             var level = StartLevel();
             var rate = level.gameOver.ariannaHUD.heartRate;
@@ -184,8 +184,8 @@ namespace Game.Tests
             Assert.InRange(monitor.Beats - beats, 4, 6);
 
             level.manager.RestartLevel();
-            StepSeconds(3f);
-            Assert.Equal((true, 60), (monitor.gameObject.activeSelf, monitor.BeatsPerMinute));
+            StepSeconds(0.5f);
+            Assert.Equal((true, 120), (monitor.gameObject.activeSelf, monitor.BeatsPerMinute));
         }
 
         [Fact]

@@ -52,6 +52,10 @@ namespace Game.Tests
             Assert.Equal(0, Global("MEDALLION_ENERGY"));
             Assert.Equal(21, player.maxHealth);
             Assert.Equal(21, player.currentHealth);
+
+            GameController.instance.GetGlobalVariable("MEDALLION_LEVEL").IntValue = 7;
+            player.ResetOnSave();
+            Assert.Equal((25, 25), (player.maxHealth, player.currentHealth));
         }
 
         [Fact]
