@@ -59,8 +59,8 @@ public class ActiveFireRay : MonoBehaviour
         if (result)
         {
             gameObjectTarget.IsVisible = true;
-            // Play restarts the sound on every qualifying enter or stay event.
-            sfx.Play();
+            // The sound starts only when it is not already playing, so stay events do not restart it.
+            if (!sfx.isPlaying) sfx.Play();
         }
     }
 

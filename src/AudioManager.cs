@@ -93,6 +93,7 @@ public class AudioManager : MonoBehaviour
         public void Stop(bool immediate)
         {
             ReleaseAudioSource();
+            audioSource = null;
         }
 
         /// <summary>

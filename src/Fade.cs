@@ -76,9 +76,9 @@ public class Fade : MonoBehaviour
 	{
 		if (isInverted)
 		{
-			// Both directions use fadeOutTime, and fadeInTime is not read. A fadeOutTime of zero
-			// gives an infinite speed, which the clamp turns into a jump to the limit.
-			fadeInSpeed = 1/fadeOutTime;
+			// A fade time of zero gives an infinite speed, which the clamp turns into a jump to the
+			// limit.
+			fadeInSpeed = 1/fadeInTime;
 			targetAlpha = maxAlpha;
 			// The start value is reset only when no fade is running, so a fade that is reversed
 			// mid-way continues from the current alpha.
@@ -107,7 +107,7 @@ public class Fade : MonoBehaviour
 		}
 		else
 		{
-			fadeInSpeed = 1/fadeOutTime;
+			fadeInSpeed = 1/fadeInTime;
 			targetAlpha = maxAlpha;
 		}
 

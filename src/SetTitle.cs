@@ -18,7 +18,7 @@ public class SetTitle : MonoBehaviour
         // Falls back to the first Text under titleCinematic when none is assigned.
         if (!textField)
         {
-            textField = titleCinematic.GetComponentInChildren<Text>();
+            textField = titleCinematic.GetComponentInChildren<Text>(true);
         }
 
         textField.text = Localizations.GetText(testo);

@@ -44,10 +44,8 @@ public class TriggerAutoAnimation : MonoBehaviour
 
     int randomOrder()
     {
-        // The int overload of Random.Range excludes its upper bound, so the pick is limited to
-        // indices 1 to Length-2. The first and last entries are never chosen. With fewer than
-        // three entries the result is always 1.
-        rndOrder = Random.Range(1, animationComponent.Length - 1);
+        // The int overload of Random.Range excludes its upper bound, so any entry can be picked.
+        rndOrder = Random.Range(0, animationComponent.Length);
         return rndOrder;
     }
 

@@ -74,7 +74,7 @@ public class UIDamageImage : MonoBehaviour
             if (this.isFading)
 			{
                 this.CrossFadeUp(image, fadeInTime);
-                this.isFading = (image.color.a > damagedStateAlpha);
+                this.isFading = (image.color.a < damagedStateAlpha);
             }
             else
             {

@@ -24,6 +24,7 @@ public class UIEndCycle : MonoBehaviour {
     Camera heartRateCamera;
     float timer;
     RenderTexture renderTexture;
+    string localizedCycleText;
 
 
     void Awake()
@@ -31,6 +32,7 @@ public class UIEndCycle : MonoBehaviour {
         // The monitor camera renders into this texture, which the RawImage displays.
         renderTexture = new RenderTexture(TextureWidth, TextureHeight, 0, RenderTextureFormat.ARGB32);
         rawImage.texture = renderTexture;
+        localizedCycleText = cycleText.text;
 
         renderTexture.autoGenerateMips = false;
         renderTexture.anisoLevel = 0;
@@ -53,7 +55,7 @@ public class UIEndCycle : MonoBehaviour {
     {
         // The camera target is set on every Show, since the camera is looked up from the monitor
         // each time.
-        heartRateCamera = rateMonitor.GetComponentInChildren<Camera>();
+        heartRateCamera = rateMonitor.GetComponentInChildren<Camera>(true);
         heartRateCamera.targetTexture = renderTexture;
 
         this.enabled = true;
@@ -96,14 +98,13 @@ public class UIEndCycle : MonoBehaviour {
         UIController.current.Pause();
 
         var cycleCount = GameController.instance.GetGlobalVariable("CYCLE_COUNT");
-        // The current text is used as a prefix, so the label must hold only the localized word
-        // before each Show.
-        string localizedCycleText = cycleText.text;
+        // The localized word kept in Awake is the prefix, so the count is never added twice.
         cycleText.text = string.Format(localizedCycleText + " {0}", cycleCount.IntValue);
         cycleText.enabled = true;
         Color color = cycleText.color;
         color.a = 1f;
         cycleText.color = color;
+        cycleText.CrossFadeAlpha(1f, 0f, true);
 
         yield return new WaitForSecondsRealtime(timeBeforeFadeCycle);
 

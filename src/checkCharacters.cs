@@ -44,8 +44,9 @@ public class checkCharacters : MonoBehaviour
 
 	void OnEnterAction()
 	{
-		// checkAll is not reset between calls. It counts up on occupied slots and down on empty
-		// ones, so it can hold a total from earlier events.
+		// checkAll starts from zero on each call. It counts up on occupied slots and down on empty
+		// ones.
+		checkAll = 0;
 		for (int i=0; i<tagsInArea.Length; i++) 
 		{
 			if(tagsInArea[i] == 0)
@@ -59,8 +60,8 @@ public class checkCharacters : MonoBehaviour
 			}
 		}
 
-		// Each slot is counted only once per call, so reaching the full length usually requires
-		// every slot to be 1 in the same pass.
+		// Each slot is counted only once per call, so reaching the full length requires every
+		// slot to be 1 in the same pass.
 		if(checkAll == tagsInArea.Length)
 		{
 			tagsAllinArea = true;

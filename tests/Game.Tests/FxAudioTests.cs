@@ -80,6 +80,8 @@ namespace Game.Tests
             Step();
             AudioManager.PlaySound(Clip("next"), tag, Vector3.zero);
             Assert.Same(first, Assert.Single(Playing()));
+            AudioManager.PlaySound(Clip("after"), tag, Vector3.zero);
+            Assert.Equal(2, Playing().Count);
         }
 
         [Theory]

@@ -158,6 +158,7 @@ namespace Game.Tests
                 var banner = HudFixture.Child<CanvasGroup>(null, "Banner");
                 banner.alpha = 0f;
                 HudFixture.Label(banner.transform, "");
+                banner.gameObject.SetActive(false);
                 title = new GameObject("Title").AddComponent<SetTitle>();
                 title.titleCinematic = banner.gameObject;
                 title.testo = "#TUT_LUCE_FIND";
@@ -193,6 +194,7 @@ namespace Game.Tests
                 var fade = InteractFixture.Trigger<Fade>(Vector3.zero, new Vector3(2f, 2f, 2f));
                 fade.items = new[] { wall.gameObject };
                 fade.fadeOutTime = 0.5f;
+                fade.fadeInTime = 1f;
                 body = InteractFixture.Body("Player", new Vector3(10f, 0f, 0f));
             });
             float Dissolve()
@@ -209,9 +211,9 @@ namespace Game.Tests
             Assert.Equal(1f, Dissolve());
 
             body.transform.position = new Vector3(10f, 0f, 0f);
-            StepSeconds(0.25f);
-            Assert.InRange(Dissolve(), 0.4f, 0.6f);
             StepSeconds(0.5f);
+            Assert.InRange(Dissolve(), 0.4f, 0.6f);
+            StepSeconds(0.6f);
             Assert.Equal(0f, Dissolve());
         }
 

@@ -89,6 +89,7 @@ namespace Game.Tests
             {
                 var flash = HudFixture.Child<UIDamageImage>(null, "Damage");
                 PlayerFixture.Set(flash, "image", overlay = flash.gameObject.AddComponent<Image>());
+                flash.fadeInTime = 0.25f;
                 flash.fadeOutTime = 0.5f;
             });
             Step(2);
@@ -97,7 +98,8 @@ namespace Game.Tests
             player.SendMessage("TakeDamage", Hit(2));
             Step(1);
             Assert.True(overlay.enabled);
-            Assert.Equal(1f, overlay.color.a);
+            StepSeconds(0.25f);
+            Assert.InRange(overlay.color.a, 0.9f, 1f);
             StepSeconds(0.25f);
             Assert.InRange(overlay.color.a, 0.4f, 0.6f);
             StepSeconds(0.5f);

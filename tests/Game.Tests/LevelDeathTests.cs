@@ -81,6 +81,8 @@ namespace Game.Tests
 
             LevelFixture.Kill(level.player);
             Assert.Equal(LevelFixture.DefaultCheckpoint, level.dead.crowDeadIN.transform.parent.position);
+            StepSeconds(3f);
+            Assert.Contains("Cycle 2", ScreenReader.Read());
             LevelFixture.NoExceptions();
         }
 

@@ -171,12 +171,17 @@ namespace Game.Tests
             Assert.True(gate.IsPlaying("Lower"));
 
             player.transform.position = new Vector3(10f, 0f, 0f);
-            Step(2);
-            Assert.True(flames[1].IsPlaying("Burst"));
-            Assert.False(flames[0].IsPlaying("Burst") || flames[2].IsPlaying("Burst"));
+            var burst = new HashSet<Animation>();
+            for (int i = 0; i < 300; i++)
+            {
+                Step(1);
+                burst.UnionWith(System.Array.FindAll(flames, f => f.IsPlaying("Burst")));
+            }
+            Assert.Equal(flames.Length, burst.Count);
+            Animation flame = Assert.Single(flames, f => f.IsPlaying("Burst"));
             player.transform.position = Away;
             StepSeconds(0.6f);
-            Assert.True(flames[1].IsPlaying("Fade"));
+            Assert.True(flame.IsPlaying("Fade"));
         }
 
         static Teleport Portal(string name, Vector3 position, bool on)

@@ -128,6 +128,8 @@ namespace Game.Tests
             Cover(ray);
             Assert.True(ray.gameObjectTarget.IsVisible);
             Assert.True(ray.sfx.isPlaying);
+            Step(30);
+            Assert.True(ray.sfx.time > 0.4f);
             Uncover(ray);
             Assert.False(ray.gameObjectTarget.IsVisible);
             Assert.False(ray.sfx.isPlaying);
@@ -159,6 +161,14 @@ namespace Game.Tests
             Step(2);
             Assert.False(door.activeSelf);
             Assert.False(GameController.instance.GetLevelVariable("BothInside").BoolValue);
+
+            player.transform.position = new Vector3(0f, 0f, 5f);
+            Step(2);
+            player.companion.transform.position = new Vector3(0.5f, 0f, 0f);
+            Step(2);
+            player.transform.position = Vector3.zero;
+            Step(2);
+            Assert.True(door.activeSelf);
         }
 
         [Theory]
