@@ -255,10 +255,10 @@ namespace AI
 
                 // Range, field of view and slot are checked before the first hit, and before every
                 // hit only when alwasyCheckDist is set.
-                if (behavior.context.ATK_ID == 0 || alwasyCheckDist)
+                if ((behavior.context.ATK_ID == 0 || alwasyCheckDist) && behavior.context.ATK_ID < ATK_IDS.Length)
                 {
-                    // After the last attack is issued ATK_ID equals the array length. With
-                    // alwasyCheckDist set, GetAttackDistMod is then called with that index.
+                    // After the last attack is issued ATK_ID equals the array length, and these
+                    // checks are skipped while that attack finishes.
                     if (!AIUtilities.InAttackRange(behavior.context, GetAttackDistMod(behavior.context.ATK_ID), ignoreAttackDist))
                         return NextNode();
 

@@ -99,12 +99,23 @@ namespace Game.Tests
             Assert.Same(passes ? yes : no, check.OnUpdate(enemy.aiBehavior, 0f));
         }
 
-        [Fact]
-        public void AComboPlaysItsAttacksInTurnEachAfterTheLastHasEnded()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AComboPlaysItsAttacksInTurnEachAfterTheLastHasEnded(bool rangePerAttack)
         {
             Player();
             var pause = Node<Pause>(n => n.duration = 5f);
-            var combo = Node<ComboAttack>(n => n.ATK_IDS = new[] { 3, 4 }, pause);
+            var combo = Node<ComboAttack>(n =>
+            {
+                n.ATK_IDS = new[] { 3, 4 };
+                // The range is checked again before every hit, each with its own modifier.
+                if (rangePerAttack)
+                {
+                    n.ATK_Mod = new[] { 0.5f, 0.5f };
+                    n.alwasyCheckDist = true;
+                }
+            }, pause);
             var wait = Node<Pause>(n => n.duration = 0.2f, combo);
             var enemy = Build(new Vector3(0f, 0f, 2.5f), Pattern(wait, combo, pause), e => e.chaseSpeed = 0f);
             StartDirector();
@@ -121,6 +132,7 @@ namespace Game.Tests
             }
             Assert.Equal(new[] { 3, 4 }, attacks);
             Assert.Same(pause, CurrentNode(enemy));
+            NoExceptions();
         }
 
         [Theory]
