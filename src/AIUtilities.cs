@@ -31,11 +31,12 @@ public static class AIUtilities
     {
         if (!agent.enabled || !agent.isOnNavMesh) return;
         NavMeshHit navMeshHit;
-        // The sampled point is only assigned to the local copy and is not passed back to the
-        // agent.
+        // When the destination is off the navmesh, a nearby sampled point is passed to the agent
+        // instead.
         if (!agent.SetDestination(position) && NavMesh.SamplePosition(position, out navMeshHit, sampleMaxDist, areaMask))
         {
             position = navMeshHit.position;
+            agent.SetDestination(position);
         }
         agent.Resume();
     }
@@ -157,7 +158,7 @@ public static class AIUtilities
         if (target == null) return false;
 
         var distance = Vector3.Distance(target.position, origin.position);
-        var lowPlatform = (target.position.y - target.position.y) < 1.5f;
+        var lowPlatform = (target.position.y - origin.position.y) < 1.5f;
 
         return lowPlatform && distance <= strafeDistance;
     }
