@@ -37,7 +37,7 @@ public class ActivateGameObject : MonoBehaviour {
 
     void CheckActions()
     {
-        // An empty trigger deactivates the target at once, even if a delayed Activate is pending.
+        // An empty trigger deactivates the target at once and drops any pending delayed Activate.
         if (layerMask == 0) {
             activated = false;
         }
@@ -50,12 +50,16 @@ public class ActivateGameObject : MonoBehaviour {
             }
         }
 
+        if (!activated)
+            CancelInvoke("Activate");
+
         if (activated) {
             if (!gameObjectTarget.activeSelf) {
-                // With a delay, Invoke is queued again every frame until the target turns active,
-                // so several calls may stack up.
-                if (delayLoop > 0)
-                    Invoke("Activate", delayLoop);
+                // With a delay, a single Invoke is kept queued until the target turns active.
+                if (delayLoop > 0) {
+                    if (!IsInvoking("Activate"))
+                        Invoke("Activate", delayLoop);
+                }
                 else
                     Activate();
             }

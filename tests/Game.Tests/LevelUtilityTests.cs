@@ -65,6 +65,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LevelUtility_ADelayedActivateGameObjectLeftBeforeItsDelayKeepsItsTargetHidden()
+        {
+            GameObject bridge = null;
+            Volume<ActivateGameObject>(a =>
+            {
+                a.tags = InteractFixture.Tags("Player");
+                a.onlyOnce = true;
+                a.delayLoop = 0.5f;
+                a.gameObjectTarget = bridge = Thing("Bridge", false);
+            });
+            GameObject player = Walker();
+            player.transform.position = Vector3.zero;
+            Step(5);
+            player.transform.position = Away;
+            StepSeconds(1f);
+            Assert.False(bridge.activeSelf);
+        }
+
+        [Fact]
         public void LevelUtility_InstantiateGameObjectSpawnsItsPrefabUnderItsOriginOnceAfterItsDelay()
         {
             Transform origin = null;

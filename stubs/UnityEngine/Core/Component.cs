@@ -147,6 +147,8 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) { m_invokes.RemoveAll(e => e.methodName == methodName); }
 
         public bool IsInvoking() { return m_invokes.Count > 0; }
+
+        public bool IsInvoking(string methodName) { return m_invokes.Exists(e => e.methodName == methodName); }
     }
 
     internal class InvokeEntry
