@@ -7,7 +7,8 @@ public class ActivateScriptOnEnable : MonoBehaviour {
 	{
 		foreach(MonoBehaviour aScript in scripts)
 		{
-			aScript.enabled = true; 
+			if(aScript != null)
+				aScript.enabled = true; 
 		}
 	} 
 	
