@@ -1078,6 +1078,8 @@ public abstract class AgentAI : vCharacter {
         if (_rigidbody != null) {
             switch (lod) {
                 case 0:
+                    animator.enabled = true;
+                    agent.enabled = true;
                     _rigidbody.isKinematic = false;
                     capsuleCollider.enabled = true;
                     animator.updateMode = AnimatorUpdateMode.Normal;
@@ -1088,6 +1090,8 @@ public abstract class AgentAI : vCharacter {
                     agent.updatePosition = true;
                     break;
                 case 1:
+                    animator.enabled = true;
+                    agent.enabled = true;
                     _rigidbody.isKinematic = true;
                     capsuleCollider.enabled = false;
                     animator.updateMode = AnimatorUpdateMode.Normal;
