@@ -29,6 +29,12 @@ public class AmnoController : MonoBehaviour
         OnChangedWeapon();
     }
 
+    void OnDestroy()
+    {
+        EventDispatcher.RemoveListener(GameEvent.ChangedWeapon, OnChangedWeapon);
+        EventDispatcher.RemoveListener(GameEvent.Respawn, OnRespawn);
+    }
+
     void DisableAmno(UIAmno amno)
     {
         amno.gameObject.SetActive(false);

@@ -59,6 +59,11 @@ public class CharacterHud : MonoBehaviour {
 		EventDispatcher.AddListener(GameEvent.Respawn, OnRespawn);
 		cachedTransform = transform;
 	}
+
+	void OnDestroy() {
+		EventDispatcher.RemoveListener(GameEvent.ChangedWeapon, OnChangeWeapon);
+		EventDispatcher.RemoveListener(GameEvent.Respawn, OnRespawn);
+	}
 	
 	// Use this for initialization
 	void Start () {

@@ -27,6 +27,13 @@ public class DeadSystem : MonoBehaviour
         EventDispatcher.AddListener(GameEvent.PlayerDeath, OnTeseoDead);
     }
 
+    void OnDestroy()
+    {
+        EventDispatcher.RemoveListener(GameEvent.Respawn, OnTeseoRespawn);
+        EventDispatcher.RemoveListener(GameEvent.AriannaDead, OnAriannaDead);
+        EventDispatcher.RemoveListener(GameEvent.PlayerDeath, OnTeseoDead);
+    }
+
     void OnTeseoDead()
     {
         // Achivement Unlocked:

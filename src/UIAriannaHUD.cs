@@ -19,6 +19,10 @@ public class UIAriannaHUD : MonoBehaviour {
 		heartRate.Hide();
 	}
 
+	private void OnDestroy() {
+		EventDispatcher.RemoveListener(GameEvent.Respawn, OnRespawn);
+	}
+
 	private void OnRespawn() {
 		heartRate.Disable();
 	}

@@ -47,6 +47,12 @@ public class UIController : MonoBehaviour {
         disableShowPanels = false;
     }
 
+    void OnDestroy()
+    {
+        EventDispatcher.RemoveListener(GameEvent.OpenInventory, ShowInventory);
+        EventDispatcher.RemoveListener(GameEvent.PlayerDeath, OnPlayerDead);
+    }
+
     void Start()
     {
         changeWeapon.SetActive(false);        
