@@ -184,11 +184,11 @@ public class BossBattleTemple : MonoBehaviour
     {
         startInteractor = false;
         shooting = false;
-        if (counterDead == 2)
+        if (counterDead == 1)
         {
             StopCicleFireCoroutine();
         }
-        else if (counterDead == 3)
+        else if (counterDead >= 2)
         {
             StopSentinel();
         }
