@@ -19,6 +19,8 @@ public class CameraShake : MonoBehaviour
     private float trauma = 0.0f;
     private float elapsedSeconds = 0.0f;
     private Transform cachedTransform;
+    private Vector3 appliedPosition = Vector3.zero;
+    private Quaternion appliedRotation = Quaternion.identity;
 
     void Start()
     {
@@ -51,7 +53,7 @@ public class CameraShake : MonoBehaviour
 
     void Update()
     {
-        UpdateShake(cachedTransform.position, cachedTransform.rotation);
+        UpdateShake(cachedTransform.position - appliedPosition, cachedTransform.rotation * Quaternion.Inverse(appliedRotation));
 
         // Continuous settings hold trauma at its level until Stop is called.
         if (!settings.continuous)
@@ -82,6 +84,15 @@ public class CameraShake : MonoBehaviour
                             
             cachedTransform.position = cameraPosition + position;
             cachedTransform.rotation = cameraRotation * rotation;
+            appliedPosition = position;
+            appliedRotation = rotation;
+        }
+        else if (trauma <= 0)
+        {
+            cachedTransform.position = cameraPosition;
+            cachedTransform.rotation = cameraRotation;
+            appliedPosition = Vector3.zero;
+            appliedRotation = Quaternion.identity;
         }
     }
 
