@@ -583,11 +583,15 @@ public class ChangeWeaponController : HUDControllerBase
         if (groundItem != null &&
             groundItem.meleeWeapon.useTwoHand) {                
             if (slot.slotType == UIWeaponSlot.SlotType.Hand) {
-                DropWeapons(handSlots, groundSlots);
-                AssignWeaponsToBothHand(handSlots, groundItem);
+                if (DropWeapons(handSlots, groundSlots))
+                    AssignWeaponsToBothHand(handSlots, groundItem);
+                else
+                    groundSlot.currentMeleeItem = groundItem;
             } else {
-                DropWeapons(backSlots, groundSlots);
-                AssignWeaponsToBothHand(backSlots, groundItem);
+                if (DropWeapons(backSlots, groundSlots))
+                    AssignWeaponsToBothHand(backSlots, groundItem);
+                else
+                    groundSlot.currentMeleeItem = groundItem;
             }            
         }else {
             vCollectableMelee slotItem = slot.currentMeleeItem;

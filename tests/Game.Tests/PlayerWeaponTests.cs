@@ -271,8 +271,9 @@ namespace Game.Tests
             return screen;
         }
 
-        [Fact]
-        public void WithNoRoomLeftThePickupOpensTheSwapScreenAndItsCommitReachesTheEquipment()
+        // A player with a sword and a shield in hand and two swords on the back picks up a weapon of the given class
+        // lying ahead: the swap screen opens with it in the ground slot, and the player moves it onto the right hand.
+        static (ChangeWeaponController, Teseo, vCollectableMelee, vCollectableMelee, vCollectableMelee) MoveAPickupToTheRightHand(vMeleeWeapon.WeaponClass weaponClass)
         {
             LevelFixture.Services();
             ChangeWeaponController screen = null;
@@ -288,13 +289,13 @@ namespace Game.Tests
                 b1 = PlayerFixture.Weapon("B1", vMeleeWeapon.WeaponClass.Sword, Vector3.zero);
             Step(1);
             PlayerFixture.Equip(player, sword, shield, b0, b1);
-            var axe = PlayerFixture.Weapon("Axe", vMeleeWeapon.WeaponClass.Sword, player.transform.position + new Vector3(0f, 0f, 0.6f));
+            var picked = PlayerFixture.Weapon("Axe", weaponClass, player.transform.position + new Vector3(0f, 0f, 0.6f));
             Step(2);
 
             InputDevice.Press("PickObject");
             Step(3);
             Assert.True(screen.gameObject.activeSelf);
-            Assert.Same(axe, screen.pickedItem);
+            Assert.Same(picked, screen.pickedItem);
             Assert.Equal(0f, Time.timeScale);
 
             InputDevice.Press("UISubmit");
@@ -303,6 +304,13 @@ namespace Game.Tests
             Step(3);
             InputDevice.Press("UISubmit");
             Step(3);
+            return (screen, player, picked, sword, shield);
+        }
+
+        [Fact]
+        public void WithNoRoomLeftThePickupOpensTheSwapScreenAndItsCommitReachesTheEquipment()
+        {
+            var (screen, player, axe, sword, shield) = MoveAPickupToTheRightHand(vMeleeWeapon.WeaponClass.Sword);
             Assert.Same(axe, screen.handSlots[1].currentMeleeItem);
             Assert.Same(sword, player.meleeManager.RightHandWeapon);
 
@@ -315,6 +323,15 @@ namespace Game.Tests
             Assert.Null(sword.transform.parent);
             Assert.Null(sword.meleeWeapon.meleeManager);
             Assert.Equal(new[] { "Shield", "Axe" }, GameService.saveManager.currentSaveGame.GetObject<InventoryData>("Inventory").hands);
+        }
+
+        [Fact]
+        public void ATwoHandedPickupMovedOntoFullHandsWithOneGroundSlotStaysOnTheGroundAndTheHandsKeepTheirWeapons()
+        {
+            var (screen, _, twoHanded, sword, shield) = MoveAPickupToTheRightHand(vMeleeWeapon.WeaponClass.TwoHandSword);
+            Assert.Same(shield, screen.handSlots[0].currentMeleeItem);
+            Assert.Same(sword, screen.handSlots[1].currentMeleeItem);
+            Assert.Same(twoHanded, screen.groundGroup.GetComponentInChildren<UIWeaponSlot>().currentMeleeItem);
         }
     }
 }
