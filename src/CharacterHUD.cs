@@ -69,6 +69,9 @@ public class CharacterHud : MonoBehaviour {
 	void Start () {
 		InitPlayer();
         HideHUDActions();
+		if (character == null) {
+			return;
+		}
 		UpdateCurrentWeapons();
         playerHp.Init();
 
