@@ -78,7 +78,7 @@ public class ChaseAction : IAIState
     private void UpdateStrafing(AgentAIContext context)
     {
         //Is the enemy at the same height as the player?
-        bool enemyInRange = context.position.y - context.lastPlayerPosition.y < 1.5f;
+        bool enemyInRange = Mathf.Abs(context.position.y - context.lastPlayerPosition.y) < 1.5f;
 
         //Decide to strafe
         if (context.canSeeTarget && context.agentAI.strafeDistance > 0.01f)
@@ -210,7 +210,7 @@ public class ChaseAction : IAIState
                     {
                         // Probes 1 unit to the side on the NavMesh. A hit flips the strafe
                         // direction, at most once every 0.5 seconds.
-                        if (context.agentAI.agent.Raycast(context.agentAI.cachedTransform.right * (context.sideMovement * 1.0f), out navMeshHit))
+                        if (context.agentAI.agent.Raycast(context.agentAI.cachedTransform.position + context.agentAI.cachedTransform.right * (context.sideMovement * 1.0f), out navMeshHit))
                         {
                             context.sideMovement = -context.sideMovement;
                         }
