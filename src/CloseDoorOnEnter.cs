@@ -35,6 +35,7 @@ public class CloseDoorOnEnter : MonoBehaviour {
         public void Reset()
         {
             enabled = true;
+            GetComponent<Collider>().enabled = true;
             layerMask = 0;
             door.SetOpen();
         }
@@ -42,7 +43,7 @@ public class CloseDoorOnEnter : MonoBehaviour {
         void Close()
         {
             // Closing disables this component and its collider, so it fires only once until Reset
-            // is called. Reset re-enables this component but not the collider.
+            // is called. Reset re-enables this component and the collider.
             door.Close();
             enabled = false;
             layerMask = 0;

@@ -75,6 +75,16 @@ namespace Game.Tests
             AssertState(door, "Close", 0f);
             Assert.Equal(1, fired);
             Assert.False(closer.GetComponent<Collider>().enabled);
+
+            // Reset reopens the door, and the next entry shuts it again.
+            player.transform.position = new Vector3(0f, 0f, 20f);
+            Step(2);
+            closer.Reset();
+            Assert.True(door.isOpen);
+            player.transform.position = new Vector3(0f, 0f, 3f);
+            Step(2);
+            Assert.True(door.isClosed);
+            Assert.Equal(2, fired);
         }
 
         [Fact]
