@@ -80,7 +80,7 @@ public class ControllerManager : MonoBehaviour
 
     public bool PadIsConnected()
     {
-        return _rewiredPlayer.isPlaying;
+        return _rewiredPlayer.controllers.joystickCount > 0;
     }
 
     public void StopVibration()

@@ -32,8 +32,6 @@ namespace Rewired
             controllers = new ControllerHelper(system);
         }
 
-        public bool isPlaying { get { return true; } }
-
         public bool GetButton(string actionName)
         {
             if (!controllers.maps.IsActionEnabled(actionName)) { return false; }
