@@ -28,10 +28,12 @@ public class DementorSpawnPoint : Respawnable, IDememtorSpawner
         {
             if (active == 0 &&  totalSpawned < spawnCount)
             {
-                // The Spawn result is ignored, so a refused spawn still counts toward spawnCount.
-                spawner.Spawn(spawnFirstDelay, transform, this);
-                ++active;
-                ++totalSpawned;
+                // Only an accepted spawn counts toward spawnCount.
+                if (spawner.Spawn(spawnFirstDelay, transform, this))
+                {
+                    ++active;
+                    ++totalSpawned;
+                }
             }
         }
         else
