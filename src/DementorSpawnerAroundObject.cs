@@ -307,6 +307,7 @@ public class DementorSpawnerAroundObject : Respawnable, IDememtorSpawner
             {
                 task.spawner.OnDementorDead();
             }
+            spawnCoroutines.Remove(task);
             yield break;
         }
         task.position = hit.position;
