@@ -80,7 +80,10 @@ public class DestructibleItem : MonoBehaviour
         if (hiddenItem != null)
         {
             hiddenItem.SetActive(true);
-            hiddenParticleHint.Stop();
+            if (hiddenParticleHint != null)
+            {
+                hiddenParticleHint.Stop();
+            }
         }
 
         // Saves after the destroyed state and reveal are applied.
