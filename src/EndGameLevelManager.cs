@@ -119,6 +119,7 @@ public class EndGameLevelManager : GameController
             {
                 if (exitButton.alpha < 1)
                 {
+                    exitButton.gameObject.SetActive(true);
                     exitButton.interactable = true;
                     exitButton.alpha += 4 * Time.deltaTime;
                 }

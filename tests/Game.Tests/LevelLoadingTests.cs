@@ -151,6 +151,7 @@ namespace Game.Tests
             Assert.Contains("Thanks for playing", ScreenReader.Read());
             StepSeconds(3f);
             Assert.True(ending.exitButton.alpha > 0f);
+            Assert.True(ending.exitButton.gameObject.activeSelf);
             StepSeconds(3f);
             Assert.Equal(GameConstants.LVL_MAINMENU, ActiveScene);
 
