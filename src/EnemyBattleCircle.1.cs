@@ -138,9 +138,12 @@ public class EnemyBattleCircle : MonoBehaviour, IEnemyCircle
             }
             else //Otherwise check if the neighborg nodes are empty
             {
-                // If no slot is free, this returns -1, and the next line then indexes slotAssigned
-                // with -1.
+                // If no slot is free, this returns -1 and the enemy keeps its current assignment.
                 slot = FindNearbyFreeSlot(slot, dir);
+                if (slot < 0)
+                {
+                    continue;
+                }
 
                 // Assign to the best free slot that is close
                 slotAssigned[slot] = grantedSlots[i];
