@@ -169,7 +169,7 @@ public class EnemyDeathEffect : MonoBehaviour
         }
 
         // Wait until particle system is not alive
-        while (effectParticleSystem.IsAlive())
+        while (effectParticleSystem != null && effectParticleSystem.IsAlive())
         {
             yield return null;
         }
