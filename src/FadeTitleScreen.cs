@@ -40,9 +40,9 @@ public class FadeTitleScreen : MonoBehaviour
     IEnumerator fadeCoroutine()
     {
         float smoothness = 0.01f;
-        // Each step waits 0.01 s and adds duration×0.01, so duration 2 gives 50 steps, about 0.5
-        // s, not 2 s.
-        float increment = duration * smoothness;
+        // Each step waits 0.01 s and adds 0.01/duration, so the fade lasts about duration
+        // seconds.
+        float increment = smoothness / duration;
 
         float timeForLerp = 0;
         while (timeForLerp < 1f)

@@ -34,9 +34,9 @@ public class SetTitle : MonoBehaviour
     IEnumerator fadeInCoroutine()
     {
         float smoothness = 0.01f;
-        // Each step adds duration * 0.01 to the lerp factor every 0.01 s; with duration 0.5 that
-        // is 200 steps, about 2 s. A larger duration gives a shorter fade, and zero never ends.
-        float increment = duration * smoothness;
+        // Each step adds 0.01 / duration to the lerp factor every 0.01 s, so the fade lasts about
+        // duration seconds.
+        float increment = smoothness / duration;
         float timeForLerp = 0.0f;
         while (timeForLerp < 1.0f)
         {
@@ -57,7 +57,7 @@ public class SetTitle : MonoBehaviour
     IEnumerator fadeOutCoroutine()
     {
         float smoothness = 0.01f;
-        float increment = duration * smoothness;
+        float increment = smoothness / duration;
         float timeForLerp = 0.0f;
         while (timeForLerp < 1.0f)
         {

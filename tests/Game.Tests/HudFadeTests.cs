@@ -140,9 +140,9 @@ namespace Game.Tests
             Step(1);
             Assert.True(vignette.enabled);
             StepSeconds(0.4f);
-            Assert.InRange(title.alpha, 0.2f, 0.6f);
+            Assert.InRange(title.alpha, 0.05f, 0.2f);
             Assert.Equal("A game", Screen);
-            StepSeconds(1.6f);
+            StepSeconds(3f);
             Assert.InRange(title.alpha, 0.95f, 1f);
             Assert.InRange(vignette.intensity, 0.19f, 0.2f);
             Assert.InRange(vignette.blur, 0.29f, 0.3f);
@@ -171,13 +171,13 @@ namespace Game.Tests
             var group = title.titleCinematic.GetComponent<CanvasGroup>();
             title.SetTextScreen();
             StepSeconds(0.4f);
-            Assert.InRange(group.alpha, 0.3f, 0.6f);
-            StepSeconds(0.6f);
+            Assert.InRange(group.alpha, 0.05f, 0.2f);
+            StepSeconds(3f);
             Assert.InRange(group.alpha, 0.95f, 1f);
             Assert.Equal("Find her", Screen);
 
             title.RemoveTextScreen();
-            StepSeconds(1f);
+            StepSeconds(3.5f);
             Assert.InRange(group.alpha, 0f, 0.05f);
             caption.SetTextScreen();
             Assert.Equal("She has been taken far away", caption.textField.text);
