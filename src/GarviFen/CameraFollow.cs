@@ -23,8 +23,9 @@ namespace GarviFen
 		{
 			if (follow == null)
 			{
-				// Falls back to the main camera and returns, so position is first set next frame.
-				follow = Camera.main.transform;
+				// Falls back to the main camera unless it is this object, and returns, so position is first set next frame.
+				if (Camera.main.transform != transform)
+					follow = Camera.main.transform;
 				return;
 			}
 			// Offset uses world axes, so target rotation never changes it.
