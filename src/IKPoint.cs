@@ -78,11 +78,14 @@ public class IKPoint : MonoBehaviour
             //if the IK is not active, set the position and rotation of the hand and head back to the original position
             else
             {
-                // Only these four weights are reset to zero; the others keep their last values
-                // from when IK was active.
+                // All hand and foot position and rotation weights are reset to zero.
                 animator.SetIKPositionWeight(AvatarIKGoal.RightHand, 0);
+                animator.SetIKRotationWeight(AvatarIKGoal.RightHand, 0);
+                animator.SetIKPositionWeight(AvatarIKGoal.LeftHand, 0);
                 animator.SetIKRotationWeight(AvatarIKGoal.LeftHand, 0);
                 animator.SetIKPositionWeight(AvatarIKGoal.RightFoot, 0);
+                animator.SetIKRotationWeight(AvatarIKGoal.RightFoot, 0);
+                animator.SetIKPositionWeight(AvatarIKGoal.LeftFoot, 0);
                 animator.SetIKRotationWeight(AvatarIKGoal.LeftFoot, 0);
                 animator.SetLookAtWeight(0);
             }
