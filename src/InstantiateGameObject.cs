@@ -49,7 +49,7 @@ public class InstantiateGameObject : MonoBehaviour {
 			actionOnEnter = tags.AnyLayerSet(layerMask);
 		}
 
-		if (actionOnEnter)
+		if (actionOnEnter && !IsInvoking("Activate"))
 		{
 			Invoke ("Activate", delayLoop);
 		}
