@@ -85,6 +85,11 @@ public class InterestActions : AriannaAction
         recomputePath = false;
         arianna.SetDestination(hit.position);
       }
+      else
+      {
+        recomputePath = false;
+        arianna.SetDestination(arianna.interestObject.GetNearestAnchor(arianna));
+      }
     }
 
     if (!recomputePath && !arianna.agent.pathPending && arianna.agent.remainingDistance < arianna.moveToStopDistance)
