@@ -157,6 +157,7 @@ public class InterestSensor : MonoBehaviour
     {
         Vector3 center = cachedTransform.position;
         center.y += raycastOffset; // Scan at the offset height
+        visibleObjects.Clear();
         // Triggers are included because interest objects can be trigger volumes.
         int num = Physics.OverlapSphereNonAlloc(center, radius, results, layerMask, QueryTriggerInteraction.Collide);
         for (int i = 0; i < num; ++i)

@@ -80,6 +80,27 @@ namespace Game.Tests
             Assert.Equal(well.wellRadius, fromWell.magnitude, 2);
         }
 
+        [Fact]
+        public void HerSensorCountsAVisibleInterestOnceAndForgetsItOnceItIsOutOfRange()
+        {
+            InterestSensor sensor = null;
+            AriannaWell well = null;
+            Engine.Build(() =>
+            {
+                sensor = new GameObject("Sensor").AddComponent<InterestSensor>();
+                sensor.radius = 15f;
+                sensor.layerMask = LayerMask.GetMask("Default");
+                sensor.sensePeriod = 0.25f;
+                well = Well(new Vector3(1.5f, 0f, -1f), "Well");
+            });
+            StepSeconds(1f);
+            Assert.Equal(1, sensor.numVisibleInterests);
+
+            well.transform.position = new Vector3(50f, 0f, 0f);
+            StepSeconds(0.5f);
+            Assert.Equal(0, sensor.numVisibleInterests);
+        }
+
         // A well her sensor can find (tag Interest, trigger sphere) with its rim target, used on arrival.
         static AriannaWell Well(Vector3 position, string key)
         {
