@@ -257,11 +257,12 @@ namespace Invector
         }
 
         /// <summary>
-        /// Uses the cached flat camera axes and does not normalize the result. Input (0,1) gives
+        /// Refreshes and uses the flat camera axes and does not normalize the result. Input (0,1) gives
         /// the camera's flat forward, and (1,1) gives a vector of length about 1.41.
         /// </summary>
         public Vector3 GetFreeDirection(Vector2 _input)
         {
+            CacheCamera();
             var cam_dir = (cameraForward * _input.y) + (cameraRight * _input.x);
             return cam_dir;
         }

@@ -31,6 +31,11 @@ namespace Game.Tests
             Assert.Equal(1f, player.speed, 2);
             Assert.True(Vector3.Angle(player.transform.forward, Vector3.right) < 5f);
             Assert.True(player.animator.GetFloat("Speed") > 0.9f);
+
+            // The camera turns to look along world +X: the same input now leads to its right, world -Z.
+            Camera.main.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            Step(60);
+            Assert.True(Vector3.Angle(player.transform.forward, Vector3.back) < 5f);
         }
 
         [Fact]
