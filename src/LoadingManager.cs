@@ -45,9 +45,9 @@ internal static class LoadingManager
             return currentLoader;
         }
 
-        // Flag is cleared, not set: the level load itself is run by the spawned LevelLoader, so
-        // this call does not block a second request.
-        loading = false;
+        // Flag is set so a second request is refused until the spawned LevelLoader's scene
+        // has finished loading.
+        loading = true;
 
         GameObject loadingPageTemplate = Resources.Load<GameObject>("UI/LoadingPage");
 

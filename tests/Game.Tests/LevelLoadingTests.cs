@@ -24,6 +24,8 @@ namespace Game.Tests
             start.gameScene = GameConstants.LVL_GAME;
             start.startButton = new GameObject("Start");
             start.StartGame();
+            start.StartGame();
+            Assert.Single(Object.FindObjectsOfType<LevelLoader>());
             LevelLoader loader = Object.FindObjectOfType<LevelLoader>();
             Assert.Equal(GameConstants.LVL_GAME, loader.levelToLoad);
             Assert.True(GameService.loading);
