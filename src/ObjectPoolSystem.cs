@@ -88,15 +88,11 @@ public class ObjectPoolSystem: MonoBehaviour
     private bool showPoolDebug;
 
     /// <summary>
-    /// _instance is set here, but the bins, maps and id set are built only in Start.
+    /// _instance is set here, and the bins, maps and id set are built here too.
     /// </summary>
     void Awake()
     {
         _instance = this;
-    }
-
-    void Start()
-    {
         AllocatePoolObjects();
     }
 
@@ -246,8 +242,15 @@ public class ObjectPoolSystem: MonoBehaviour
         {
             RecycleBin bin = objectNameToBin[ go.name ];
             bin.Release( go );
-            // Dropping the queued entry makes a pending delayed release for this object do nothing
-            // when it fires.
+            // Stopping the pending coroutine and dropping the queued entry cancels a delayed
+            // release for this object.
+            for ( int i = 0; i < _delayed.Count; i++ )
+            {
+                if ( _delayed[ i ].obj == go )
+                {
+                    StopCoroutine( _delayed[ i ].coroutine );
+                }
+            }
             RemoveFromDelayedQueue( go );
         }
         else

@@ -128,6 +128,7 @@ namespace Game.Tests
             ObjectPoolSystem.DestroyGameObject(b);
             var reused = ObjectPoolSystem.InstantiateGameObject(spark, Vector3.zero, Quaternion.identity);
             Assert.Same(b, reused);
+            ObjectPoolSystem.DestroyObjectAfterDelay(reused, 2f);
 
             StepSeconds(0.6f);
             Assert.Equal((false, true), (a.activeSelf, reused.activeSelf));
