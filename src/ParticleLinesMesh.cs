@@ -37,7 +37,7 @@ public class ParticleLinesMesh : ParticleLines
     {
         var shapeModule = particleSystem.shape;
         shapeModule.mesh = mesh;
-        shapeModule.shapeType = ParticleSystemShapeType.MeshRenderer;
+        shapeModule.shapeType = ParticleSystemShapeType.Mesh;
         // Edge makes particles spawn along the mesh edges rather than on its faces.
         shapeModule.meshShapeType = ParticleSystemMeshShapeType.Edge;
         // The line shows for one cycle of the system; AriannaFinder waits while this is enabled.
@@ -67,6 +67,7 @@ public class ParticleLinesMesh : ParticleLines
                 if (i < cornerIndex)
                 {
                     Vector3 direction = corners[i + 1] - corners[i];
+                    totalLength += direction.magnitude;
                     // Crossing with up gives the segment's horizontal side direction; its length
                     // grows with the segment's length.
                     Vector3 r = Vector3.Cross(direction, Vector3.up);
@@ -94,8 +95,8 @@ public class ParticleLinesMesh : ParticleLines
     void FillIndices()
     {
         int i = 0;
-        int repeat = vertexCount * 2;
-        for (int j = 0; j < vertexCount - 1; j++)
+        int repeat = 0;
+        for (int j = 0; j < 2 * (vertexCount - 1); j += 2)
         {
             indices[i + 0] = j + 0;
             indices[i + 1] = j + 1;

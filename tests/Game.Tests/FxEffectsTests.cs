@@ -141,7 +141,7 @@ namespace Game.Tests
             Step(3);
             Assert.True(AriannaFinder.IsPathShown());
             var shape = ps.shape;
-            Assert.Equal((ParticleSystemShapeType.MeshRenderer, ParticleSystemMeshShapeType.Edge), (shape.shapeType, shape.meshShapeType));
+            Assert.Equal((ParticleSystemShapeType.Mesh, ParticleSystemMeshShapeType.Edge), (shape.shapeType, shape.meshShapeType));
             Assert.Equal(new[] { new Vector3(0.5f, 1f, 0f), new Vector3(-0.5f, 1f, 0f), new Vector3(0.5f, 1f, 20f), new Vector3(-0.5f, 1f, 20f) },
                 shape.mesh.vertices.Take(4));
             Assert.True(ps.particleCount > 0);

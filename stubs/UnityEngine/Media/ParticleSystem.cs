@@ -234,8 +234,7 @@ namespace UnityEngine
         public void Emit(int count)
         {
             Transform t = transform;
-            Vector3[] vertices = m_ShapeEnabled && m_ShapeMesh != null
-                && (m_ShapeType == ParticleSystemShapeType.Mesh || m_ShapeType == ParticleSystemShapeType.MeshRenderer)
+            Vector3[] vertices = m_ShapeEnabled && m_ShapeMesh != null && m_ShapeType == ParticleSystemShapeType.Mesh
                 ? m_ShapeMesh.vertices : null;
             for (int i = 0; i < count && m_Particles.Count < m_MaxParticles; i++)
             {
