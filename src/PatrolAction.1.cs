@@ -95,7 +95,10 @@ public class PatrolAction : IAIState
         if (targetWaypoint == null || !targetWaypoint.isValid)
         {
             targetWaypoint = GetNextWaypoint();
-            agentAI.UpdateDestination(targetWaypoint.position);
+            if (targetWaypoint != null)
+            {
+                agentAI.UpdateDestination(targetWaypoint.position);
+            }
         }
         else
         {
@@ -126,7 +129,10 @@ public class PatrolAction : IAIState
                 {
                     // A full waypoint is skipped for the next one instead of waiting.
                     targetWaypoint = GetNextWaypoint();
-                    agentAI.UpdateDestination(targetWaypoint.position);
+                    if (targetWaypoint != null)
+                    {
+                        agentAI.UpdateDestination(targetWaypoint.position);
+                    }
                 }
             }
 
@@ -138,8 +144,11 @@ public class PatrolAction : IAIState
                     waitPatrolPoint = 0;
                     targetWaypoint.Exit(transform);
                     targetWaypoint = GetNextWaypoint();
-                    tempPos = targetWaypoint.position;
-                    agentAI.UpdateDestination(tempPos);
+                    if (targetWaypoint != null)
+                    {
+                        tempPos = targetWaypoint.position;
+                        agentAI.UpdateDestination(tempPos);
+                    }
                 }
                 else if (waitPatrolPoint > 0)
                 {
