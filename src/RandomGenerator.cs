@@ -40,7 +40,7 @@ using UnityEngine;
             this.state = 0;
             // The sequence number changes the increment, giving different streams for the same
             // seed.
-            this.inc = 0xda3e39cb94b95bdbUL + unchecked((ulong)(seq * 10545)) + 1UL;
+            this.inc = (0xda3e39cb94b95bdbUL + unchecked((ulong)(seq * 10545)) + 1UL) | 1UL;
             Next();
             this.state += unchecked((ulong)seed);
             normalPhase = 0;
