@@ -668,6 +668,7 @@ public class SaveGameData : IDisposable
             // A missing key is added with the default, but changed is not set, so this insert
             // alone does not mark the data dirty.
             data.Add(key, defaultValue);
+            value = defaultValue;
         }
     }
 
