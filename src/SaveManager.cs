@@ -177,9 +177,8 @@ public class SaveManager : MonoBehaviour
     {
         for (int i = 0; i < dataSlots.Length; i++)
         {
-            // Unlike IsNormalModeAndCompletedSlot there is no null check; a slot removed by
-            // DeleteSlot throws here.
-            if (dataSlots[i].HadData() && dataSlots[i].gameMode == 1 &&
+            // Slots removed by DeleteSlot are null and skipped.
+            if (dataSlots[i] != null && dataSlots[i].HadData() && dataSlots[i].gameMode == 1 &&
                 dataSlots[i].header.completeTime > 0)
             {
                 return true;
@@ -192,7 +191,7 @@ public class SaveManager : MonoBehaviour
     {
         for (int i = 0; i < dataSlots.Length; i++)
         {
-            if (dataSlots[i].IsValid())
+            if (dataSlots[i] != null && dataSlots[i].IsValid())
             {
                 return true;
             }
@@ -397,6 +396,7 @@ public class SaveManager : MonoBehaviour
         }
 
         status = Status.Loading;
+        errorCode = EResult.None;
 
         // Slot info is read from disk only when not already held in memory.
         if (dataSlots[slotIndex].IsValid() == false)
