@@ -139,22 +139,22 @@ public class SaveWeapon : MonoBehaviour, ISaveable
     {
         if (weaponData.state == -1)
         {
-            transform.parent = null;
-            gameObject.SetActive(false);
+            melee.transform.parent = null;
+            melee.gameObject.SetActive(false);
         }
         else if(weaponData.state == 0)
         {
-            gameObject.SetActive(true);
+            melee.gameObject.SetActive(true);
             enabled = true;
 
-            Transform selft = transform;
+            Transform selft = melee.transform;
             selft.parent = null;
             selft.position = new Vector3(weaponData.x, weaponData.y, weaponData.z);
             selft.rotation = new Quaternion(weaponData.qx, weaponData.qy, weaponData.qz, weaponData.qw);
         }
         else
         {
-            gameObject.SetActive(true);
+            melee.gameObject.SetActive(true);
         }
     }
 }
