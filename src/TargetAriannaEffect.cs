@@ -8,7 +8,8 @@ public class TargetAriannaEffect : MonoBehaviour
 
     public void Start()
     {
-        arianna = GameObject.FindGameObjectWithTag("CompanionAI").GetComponent<Arianna>();
+        GameObject companion = GameObject.FindGameObjectWithTag("CompanionAI");
+        arianna = companion != null ? companion.GetComponent<Arianna>() : null;
         player = GameObject.FindGameObjectWithTag("Player").GetComponent<Teseo>();
         SelectTarget();
     }
@@ -17,7 +18,7 @@ public class TargetAriannaEffect : MonoBehaviour
     {
         EffectSettings effectSettings = GetComponent<EffectSettings>();
         // The target falls back to the player when Arianna's object is not available.
-        if(arianna.gameObject != null)
+        if(arianna != null)
         {
             effectSettings.Target = arianna.gameObject;
         }
