@@ -16,12 +16,16 @@ public class Teleport : MonoBehaviour
     /// Needs children named waypoint_on, waypoint_off, effect and sfx under WayPoint; a missing one
     /// throws here.
     /// </summary>
-    private void Start()
+    private void Awake()
     {
         WayPointObjActive = WayPoint.transform.Find("waypoint_on").gameObject;
         WayPointObjDeactive = WayPoint.transform.Find("waypoint_off").gameObject;
         WayPointEffect = WayPoint.transform.Find("effect").gameObject.GetComponent<ParticleSystem>();
         WayPointSfx = WayPoint.transform.Find("sfx").gameObject.GetComponent<AudioSource>();
+    }
+
+    private void Start()
+    {
         // A teleport that starts on also switches off every other teleport.
         Init();
     }
