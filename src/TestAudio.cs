@@ -19,9 +19,10 @@ public class TestAudio : MonoBehaviour
             }
             else
             {
-                // The play flag is cleared only in the direct-source branch, so this path plays
-                // the clip again every frame.
+                // No direct source is assigned, so the clip is played through the audio manager
+                // once and the play flag is cleared.
                 AudioManager.PlaySound(clip, audioTag, Teseo.current.cachedTransform.position);
+                play = false;
             }
         }
     }

@@ -96,7 +96,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TestAudioPlaysOnItsSourceOnceOrThroughTheManagerEveryFrame()
+        public void TestAudioPlaysOnceOnItsSourceOrThroughTheManager()
         {
             PlayerFixture.Spawn(Vector3.zero);
             var tag = FxAudioTests.Tag("Test");
@@ -116,8 +116,8 @@ namespace Game.Tests
 
             Step(3);
             Assert.Equal((true, false), (direct.source.isPlaying, direct.play));
-            Assert.True(pooled.play);
-            Assert.Equal(3, Object.FindObjectsOfType<AudioSource>().Count(s => s.isPlaying && s.clip == pooled.clip));
+            Assert.False(pooled.play);
+            Assert.Equal(1, Object.FindObjectsOfType<AudioSource>().Count(s => s.isPlaying && s.clip == pooled.clip));
         }
 
         [Fact]
