@@ -23,6 +23,7 @@ public class Trap : BasicTrap
         // so the two never stack.
         if (tagsCollection.IsTagInList(other.gameObject))
         {
+            bool wasEnabled = enabled;
             DeactivateTrap();
 
             // Get character handler
@@ -35,7 +36,7 @@ public class Trap : BasicTrap
                 character.RemoveDamage(this.GetInstanceID());
             }
 
-            if (damageDecayRate > 0)
+            if (damageDecayRate > 0 && wasEnabled)
             {
                 AddDecayDamage(character);
             }
