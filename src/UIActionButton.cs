@@ -24,7 +24,7 @@ public class UIActionButton : MonoBehaviour {
     }
 
     void OnEnable() {
-        inputEnabled = false;
+        inputEnabled = waitBeforeInputValid <= 0.0f;
         timer = waitBeforeInputValid;
         UpdateButton();
     }
