@@ -166,5 +166,8 @@ public class UIVideoPlayer : MonoBehaviour {
             }
             yield return null;
         }
+        if (subtitleShown >= 0) {
+            subtitleRect.SetActive(false);
+        }
     }
 }
