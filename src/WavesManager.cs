@@ -36,7 +36,7 @@ public class WavesManager : MonoBehaviour
     {
         // While the variable stays true, cycles repeat. With 3 waves and delay 2, a new cycle
         // starts about every 6 s. Clearing it only stops the next cycle.
-        if ((LevelVariableToSet.BoolValue) && (!isRunning))
+        if ((LevelVariableToSet != null) && (LevelVariableToSet.BoolValue) && (!isRunning))
         {
             StartCoroutine(PlayWavesCoroutine());
         }
