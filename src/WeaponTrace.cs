@@ -170,11 +170,8 @@ public class WeaponTrace : MonoBehaviour
     {
         if (!uniqueHits.Contains(other))
         {
-            for (int i = 0; i < hitProperties.hitDamageTags.Count; i++)
-            {
-                uniqueHits.Add(other);
-                meleeManager.MeleeHit(other);
-            }
+            uniqueHits.Add(other);
+            meleeManager.MeleeHit(other);
         }
     }
 
