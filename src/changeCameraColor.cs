@@ -44,9 +44,9 @@ public class changeCameraColor : MonoBehaviour
     IEnumerator ChangeLight()
     {
         float smoothness = 0.01f;
-        // The same step rule as the title fades: the factor grows by duration * 0.01 every 0.01 s,
-        // so a bigger duration means a faster change.
-        float increment = duration * smoothness;
+        // The same step rule as the title fades: the factor grows by 0.01 / duration every 0.01 s,
+        // so the change lasts about duration seconds.
+        float increment = smoothness / duration;
         float timeForLerp = 0.0f;
         while (timeForLerp < 1.0f)
         {
@@ -55,6 +55,8 @@ public class changeCameraColor : MonoBehaviour
             timeForLerp = timeForLerp + increment;
             yield return new WaitForSeconds(smoothness);
         }
+        mainCamera.backgroundColor = CameraC_target;
+        lightEnd.intensity = lightEndTarget;
     }
 
     public void StartfadeTitle()
@@ -72,7 +74,7 @@ public class changeCameraColor : MonoBehaviour
     IEnumerator fadeCoroutine()
     {
         float smoothness = 0.01f;
-        float increment = duration * smoothness;
+        float increment = smoothness / duration;
         float timeForLerp = 0.0f;
         while (timeForLerp < 1.0f)
         {
@@ -80,6 +82,7 @@ public class changeCameraColor : MonoBehaviour
             timeForLerp = timeForLerp + increment;
             yield return new WaitForSeconds(smoothness);
         }
+        canvasGroup.alpha = 1.0f;
     }
 
 

@@ -189,6 +189,8 @@ namespace Game.Tests
             change.StartfadeTitle();
             Assert.True(title.gameObject.activeSelf);
             StepSeconds(1f);
+            Assert.InRange(title.alpha, 0.2f, 0.4f);
+            StepSeconds(3f);
 
             var c = camera.backgroundColor;
             Assert.Equal(1f, c.r, 1);
