@@ -299,13 +299,14 @@ public class SerializableDictionary<TKey, TValue> : DrawableDictionary, IDiction
     /// <param name="dict">Dict.</param>
     public void WeakCopy(IDictionary<TKey, TValue> dict)
     {
-        // Both lists are replaced without updating the cache, so any cache built earlier is stale
-        // until BuildIndexCache runs again. Dictionary gives Keys and Values in the same order,
-        // which keeps them paired.
+        // Both lists are replaced, and a cache built earlier is rebuilt to match them. Dictionary
+        // gives Keys and Values in the same order, which keeps them paired.
         keys.Clear();
         keys.AddRange(dict.Keys);
         values.Clear();
         values.AddRange(dict.Values);
+        if (indexCache != null)
+            BuildIndexCache();
     }
 
     /// <summary>
