@@ -579,7 +579,7 @@ public class iMeleeManager : MonoBehaviour
 			return;
 		}
 
-		vMeleeWeapon weapon = RightHandWeapon.meleeWeapon;
+		vMeleeWeapon weapon = RightHandWeapon != null ? RightHandWeapon.meleeWeapon : null;
 		if (weapon == null)
 		{
 			return;
