@@ -128,7 +128,6 @@ public class EndGameLevelManager : GameController
         }
         
         Localizations.RemoveAllListeners();
-        // Scene 1 is the main menu, the same index BackToMainMenu loads.
-        SceneManager.LoadSceneAsync(1);
+        SceneManager.LoadSceneAsync(GameConstants.LVL_MAINMENU);
     }
 }

@@ -46,7 +46,7 @@ public class EndLevel : MonoBehaviour
         if (ariannDead > 0)
         {
             GameAchievements.UnlockTrophy(TrophyIDS.COMPLETE_BAD);
-            LoadingManager.LoadLevel(6, false);
+            LoadingManager.LoadLevel(GameConstants.LVL_FINAL_DEAD, false);
             
         }
         else
@@ -54,13 +54,13 @@ public class EndLevel : MonoBehaviour
             if (allEchoes)
             {
                 GameAchievements.UnlockTrophy(TrophyIDS.COMPLETE_FULL);
-                LoadingManager.LoadLevel(5, false);
+                LoadingManager.LoadLevel(GameConstants.LVL_FINAL_ALLECHOES, false);
                
             }
             else
             {
                 GameAchievements.UnlockTrophy(TrophyIDS.COMPLETE_NORMAL);
-                LoadingManager.LoadLevel(4, false);
+                LoadingManager.LoadLevel(GameConstants.LVL_FINAL, false);
             }
         }
     }

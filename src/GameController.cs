@@ -245,7 +245,7 @@ public abstract class GameController : MonoBehaviour, ILevelManager
         GameService.SetAppClosed();
         SaveOnApplicationLoseFocus = false;
         SaveOnApplicationQuit = false;
-        LevelLoader loader = LoadingManager.LoadLevel(1, false);
+        LevelLoader loader = LoadingManager.LoadLevel(GameConstants.LVL_MAINMENU, false);
         loader.hideWhenFinished = true;
         this.gameObject.SetActive(false);
     }

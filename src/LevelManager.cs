@@ -168,7 +168,7 @@ public class LevelManager : GameController
 
 	public void EndDemo()
 	{
-		SceneManager.LoadSceneAsync(1);
+		SceneManager.LoadSceneAsync(GameConstants.LVL_MAINMENU);
 	}
 
 	protected override void InternalSaveLevelData(SaveDataContext context)

@@ -33,8 +33,8 @@ internal static class LoadingManager
         }
 
         loading = true;
-        // Scene at build index 2 is loaded directly without a loading page.
-        SceneManager.LoadSceneAsync(2);
+        // The intro is loaded directly, without a loading page.
+        SceneManager.LoadSceneAsync(GameConstants.LVL_INTRO);
     }
 
     public static LevelLoader LoadLevel(int level, bool autoHideLoad = false)

@@ -113,7 +113,7 @@ public class UIController : MonoBehaviour {
 
     public void ReturnToMainMenu()
     {
-        LoadingManager.LoadLevel(1, true);
+        LoadingManager.LoadLevel(GameConstants.LVL_MAINMENU, true);
 
         // Disable canvas
         gameObject.SetActive(false);

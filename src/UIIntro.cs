@@ -36,15 +36,15 @@ public class UIIntro : MonoBehaviour {
         // Clears FirstPlaying so this intro is not treated as a first run again.
         context.gameData.SetBool("FirstPlaying", false);
         if (GameService.GameMode == GameConstants.NORMAL_MODE) {
-            LoadingManager.LoadLevel(3, false);
+            LoadingManager.LoadLevel(GameConstants.LVL_GAME, false);
         }
         else if (GameService.GameMode == GameConstants.NIGHTMARE_MODE) {
-            LoadingManager.LoadLevel(7, false);
+            LoadingManager.LoadLevel(GameConstants.LVL_NIGHTMARE, false);
 		}
 		else {
             // Any mode other than Normal or Nightmare falls back to the Normal start level.
             dbg.LogError("Unknown game mode. Loading normal");
-            LoadingManager.LoadLevel(3, false);
+            LoadingManager.LoadLevel(GameConstants.LVL_GAME, false);
         }
     }
 

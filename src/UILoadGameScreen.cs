@@ -62,18 +62,18 @@ public class UILoadGameScreen : UIMenuScreen, ISaveSlotSelectHandler
         // now decide to load either a new game or a continued game.
         if (GameService.saveManager.context.gameData.GetBool("FirstPlaying", false))
         {
-            LoadingManager.LoadLevel(2, false);
+            LoadingManager.LoadLevel(GameConstants.LVL_INTRO, false);
         }
         else
         {
             if (GameService.GameMode == 1)
-                LoadingManager.LoadLevel(3, false);
+                LoadingManager.LoadLevel(GameConstants.LVL_GAME, false);
             else if (GameService.GameMode == 2)
-                LoadingManager.LoadLevel(7, false);
+                LoadingManager.LoadLevel(GameConstants.LVL_NIGHTMARE, false);
             else
             {
                 dbg.LogError("Unknown game mode. Loading normal");
-                LoadingManager.LoadLevel(3, false);
+                LoadingManager.LoadLevel(GameConstants.LVL_GAME, false);
             }
         }                        
         GetComponentInParent<Canvas>().enabled = false;
