@@ -37,8 +37,8 @@ public class EndLevel : MonoBehaviour
         }
 
 
-        // Nightmare mode is mode 2; this trophy is added alongside the ending's own.
-        if (GameService.GameMode == 2)
+        // This trophy is added alongside the ending's own.
+        if (GameService.GameMode == GameConstants.NIGHTMARE_MODE)
         {
             GameAchievements.UnlockTrophy(TrophyIDS.COMPLETE_NIGHTMARE);
         }

@@ -160,7 +160,7 @@ public class SaveManager : MonoBehaviour
 
         // Game mode 1 is normal, 2 is nightmare, as set by the CreateNew methods.
         return (dataSlots[slotIndex] != null &&
-               dataSlots[slotIndex].gameMode == 1 &&
+               dataSlots[slotIndex].gameMode == GameConstants.NORMAL_MODE &&
                dataSlots[slotIndex].HadData() &&
                dataSlots[slotIndex].header.completeTime > 0);
     }
@@ -178,7 +178,7 @@ public class SaveManager : MonoBehaviour
         for (int i = 0; i < dataSlots.Length; i++)
         {
             // Slots removed by DeleteSlot are null and skipped.
-            if (dataSlots[i] != null && dataSlots[i].HadData() && dataSlots[i].gameMode == 1 &&
+            if (dataSlots[i] != null && dataSlots[i].HadData() && dataSlots[i].gameMode == GameConstants.NORMAL_MODE &&
                 dataSlots[i].header.completeTime > 0)
             {
                 return true;
@@ -253,7 +253,7 @@ public class SaveManager : MonoBehaviour
         }
 
         CreateContext();
-        CreateSaveSlot(1);
+        CreateSaveSlot(GameConstants.NORMAL_MODE);
         Save();
     }
 
@@ -289,7 +289,7 @@ public class SaveManager : MonoBehaviour
         {
             dataSlots[currentSlotIndex] = null;
         }
-        CreateSaveSlot(2);
+        CreateSaveSlot(GameConstants.NIGHTMARE_MODE);
         CopyDataForNightmare(source);
         Save();
     }
@@ -521,7 +521,7 @@ public class SaveManager : MonoBehaviour
     private void Init()
     {
         status = Status.None;
-        dataSlots = new GameDataSlot[3];
+        dataSlots = new GameDataSlot[GameConstants.NUM_SAVE_SLOTS];
         factory = new SaveGameFactory();
         JsonSerializer jserializer = new JsonSerializer(factory);
         jserializer.useBinary = false;
@@ -533,8 +533,8 @@ public class SaveManager : MonoBehaviour
         saveDataContext.gameData = new SaveGameData();
         saveDataContext.saveVersion = 0;
 
-        slotFilename = new string[3];
-        for (int i = 0; i < 3; i++)
+        slotFilename = new string[GameConstants.NUM_SAVE_SLOTS];
+        for (int i = 0; i < GameConstants.NUM_SAVE_SLOTS; i++)
         {
             // Filenames Slot0.sav, Slot1.sav, Slot2.sav.
             slotFilename[i] = String.Format("Slot{0}.sav", i);

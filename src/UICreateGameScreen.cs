@@ -70,7 +70,7 @@ public class UICreateGameScreen : UIMenuScreen, ISaveSlotSelectHandler
         currentState = SelectionState.SlotSelection;
 
         // Binds exactly three slots, so the slots array must hold at least three entries.
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < GameConstants.NUM_SAVE_SLOTS; i++)
         {
             slots[i].Bind(saveManager.GetSlotData(i));
             slots[i].interactable = true;

@@ -15,7 +15,7 @@ public class UILoadGameScreen : UIMenuScreen, ISaveSlotSelectHandler
     {
         SaveManager saveManager = GameService.saveManager;
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < GameConstants.NUM_SAVE_SLOTS; i++)
         {
             GameDataSlot data = saveManager.GetSlotData(i);
             slots[i].Bind(data);
@@ -66,9 +66,9 @@ public class UILoadGameScreen : UIMenuScreen, ISaveSlotSelectHandler
         }
         else
         {
-            if (GameService.GameMode == 1)
+            if (GameService.GameMode == GameConstants.NORMAL_MODE)
                 LoadingManager.LoadLevel(GameConstants.LVL_GAME, false);
-            else if (GameService.GameMode == 2)
+            else if (GameService.GameMode == GameConstants.NIGHTMARE_MODE)
                 LoadingManager.LoadLevel(GameConstants.LVL_NIGHTMARE, false);
             else
             {
