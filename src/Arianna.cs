@@ -633,7 +633,7 @@ public class Arianna : vCharacter, IHitHandler
             lifelessTimer = lifelessTime;
             lifelessTimerFactor = 1f;
             SetFlag(DisableFlag.DisableInput);
-            GameController.instance.Progression.AriannaState = 2;
+            GameController.instance.Progression.AriannaState = GameConstants.ARIANNA_LIFELESS;
             GameController.instance.Progression.RespawnArianna = false;
             if (GameController.instance.GetLevelVariable("FINAL_BOSS").BoolValue){
                 GameController.GetInstance<LevelManager>().ShowCarry();
@@ -817,7 +817,7 @@ public class Arianna : vCharacter, IHitHandler
             lifelessTimer = timer;
         }
         ChangeState(AriannaState.Lifeless); 
-        GameController.instance.Progression.AriannaState = 2;
+        GameController.instance.Progression.AriannaState = GameConstants.ARIANNA_LIFELESS;
         GameController.GetInstance<LevelManager>().ShowCarry();
         UpdateStateMachineTransitions();
     }
@@ -846,7 +846,7 @@ public class Arianna : vCharacter, IHitHandler
         GetComponent<AriannaDissolve>().Stop();
 
         SetState(AriannaState.Follow);
-        GameController.instance.Progression.AriannaState = 0;
+        GameController.instance.Progression.AriannaState = GameConstants.ARIANNA_NORMAL;
     }
 
     public override void ResetOnSave() {
@@ -1225,7 +1225,7 @@ public class Arianna : vCharacter, IHitHandler
         kidnapState = KIDNAPPED;
         StartCoroutine(WarpToJail());
 
-        GameController.instance.Progression.AriannaState = 1;
+        GameController.instance.Progression.AriannaState = GameConstants.ARIANNA_JAILED;
         GameController.instance.Progression.RespawnArianna = false;
     }
     
@@ -1275,14 +1275,14 @@ public class Arianna : vCharacter, IHitHandler
     {
         if (inJail)
         {
-            GameController.instance.Progression.AriannaState = 1;
+            GameController.instance.Progression.AriannaState = GameConstants.ARIANNA_JAILED;
             DementorSpawnerAroundObject.instance.VanishAllDementors();
             EventDispatcher.Notify(GameEvent.AriannaJailed);
             GameController.GetInstance<LevelManager>().ShowFindJail();
         }
         else
         {
-            GameController.instance.Progression.AriannaState = 0;
+            GameController.instance.Progression.AriannaState = GameConstants.ARIANNA_NORMAL;
             EventDispatcher.Notify(GameEvent.AriannaFree);
             GameAchievements.UnlockTrophy(TrophyIDS.ONE_TIME_FREEJAIL);
         }
@@ -1768,7 +1768,7 @@ public Sunray sunRay {get;set;}
             {
                 //End recharge
                 currentHealth = maxHealth;
-                GameController.instance.Progression.AriannaState = 0;
+                GameController.instance.Progression.AriannaState = GameConstants.ARIANNA_NORMAL;
                 rechargingLife = false;
                 animator.SetBool(AnimatorStatics.Lifeless, false);
                 animator.SetBool(AnimatorStatics.Recovery, false);

@@ -149,7 +149,7 @@ public class DeadSystem : MonoBehaviour
             }
             GameController.instance.Progression.RespawnArianna = true;
             GameController.instance.Progression.AriannaPosition = ariannaRespawn.transform.position;
-            GameController.instance.Progression.AriannaState = 0;
+            GameController.instance.Progression.AriannaState = GameConstants.ARIANNA_NORMAL;
             if (showRespawn)
             {
                 arianna.SetDeadState();
