@@ -14,12 +14,12 @@ public class UIModalDialog : MonoBehaviour
 
     public UISetFocusOnEnable focusHelper;
 
-    public void Choice(string question, UnityEngine.Events.UnityAction cancelEvent) {
+    public void Choice(string question, UnityEngine.Events.UnityAction yesEvent) {
         gameObject.SetActive(true);
 		// Listeners are cleared first so handlers from an earlier question never fire again. The one
 		// button shown is yes, so it carries the action.
 		this.yesButton.onClick.RemoveAllListeners();
-        this.yesButton.onClick.AddListener(cancelEvent);
+        this.yesButton.onClick.AddListener(yesEvent);
 		// ClosePanel is added after the caller's action, so that action runs while the dialog is
 		// still active.
 		this.yesButton.onClick.AddListener(ClosePanel);
