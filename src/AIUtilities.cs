@@ -106,7 +106,7 @@ public static class AIUtilities
     {
         if (target == null) return false;
 
-        var capsule = target.GetComponent<CapsuleCollider>() as CapsuleCollider;
+        var capsule = target.GetComponent<CapsuleCollider>();
         var direction = target.position - origin.position;
 
         // Compares squared lengths to avoid a square root; maxDistance 10 tests against 100.

@@ -184,7 +184,7 @@ public class AIDirector : MonoBehaviour
     {
       enemyList[index].SetLod(1);
     }
-    instance.enemies.AddRange((IEnumerable<Enemy>) enemyList);
+    instance.enemies.AddRange(enemyList);
     instance.RescheduleAI();
   }
 
@@ -249,7 +249,7 @@ public class AIDirector : MonoBehaviour
     int count = 0;
     // Stops at the budget or at the first enemy not yet due, which relies on Peek yielding the
     // earliest nextUpdate.
-    for (Enemy peek = queue.Peek(); count < maxPerFrame && (double) peek.nextUpdate <= (double) time; peek = queue.Peek())
+    for (Enemy peek = queue.Peek(); count < maxPerFrame && peek.nextUpdate <= time; peek = queue.Peek())
     {
       // Inactive enemies are parked without using budget, and LateUpdateTick brings them back once
       // active.
@@ -260,7 +260,7 @@ public class AIDirector : MonoBehaviour
         peek.Tick(delta);
         peek.lastUpdate = time;
         peek.nextUpdate = time + farGroupInterval;
-        if ((double) peek.context.targetDistance < nearDistance)
+        if (peek.context.targetDistance < nearDistance)
         {
           queue.Remove();
           moveToNear.Add(peek);
@@ -294,7 +294,7 @@ public class AIDirector : MonoBehaviour
       return;
     }
     int count = 0;
-    for (Enemy peek = queue.Peek(); count < maxPerFrame && (double) peek.nextUpdate <= (double) time; peek = queue.Peek())
+    for (Enemy peek = queue.Peek(); count < maxPerFrame && peek.nextUpdate <= time; peek = queue.Peek())
     {
       if (peek.gameObject.activeInHierarchy)
       {
@@ -303,7 +303,7 @@ public class AIDirector : MonoBehaviour
         peek.Tick(delta);
         peek.lastUpdate = time;
         peek.nextUpdate = time + nearGroupInterval;
-        if ((double) peek.context.targetDistance > farDistance && !peek.context.chasingTarget)
+        if (peek.context.targetDistance > farDistance && !peek.context.chasingTarget)
         {
           queue.Remove();
           moveToFar.Add(peek);

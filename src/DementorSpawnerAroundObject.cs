@@ -332,7 +332,7 @@ public class DementorSpawnerAroundObject : Respawnable, IDememtorSpawner
                 dementorPrefab,
                 task.position,
                 task.rotation
-                ) as GameObject;
+                );
             Dementor dementor = oDementorGameObject.GetComponent<Dementor>();
 
             dementor.spawner = task.spawner;

@@ -370,7 +370,7 @@ public class iMeleeManager : MonoBehaviour
 			if (hands[0].item.meleeWeapon.meleeType == vMeleeWeapon.MeleeType.Defense)
 			{
 				movesetID = 1;
-				attacksetID = (int)hands[1].item.meleeWeapon.AttackSet_ID;
+				attacksetID = hands[1].item.meleeWeapon.AttackSet_ID;
 			}
 			else
 			{
@@ -380,8 +380,8 @@ public class iMeleeManager : MonoBehaviour
 		}
 		else if (hands[1].item != null)
 		{
-			movesetID = (int)hands[1].item.meleeWeapon.MoveSet_ID;
-			attacksetID = (int)hands[1].item.meleeWeapon.AttackSet_ID;
+			movesetID = hands[1].item.meleeWeapon.MoveSet_ID;
+			attacksetID = hands[1].item.meleeWeapon.AttackSet_ID;
 		}
 		else
 		{
