@@ -198,22 +198,22 @@ public class AIDirector : MonoBehaviour
       updateThisFrame[index].PostUpdate();
     }
     updateThisFrame.Clear();
-    int index1 = 0;
-    while (index1 < inactives.Count)
+    int inactiveIndex = 0;
+    while (inactiveIndex < inactives.Count)
     {
-      if (!inactives[index1].gameObject.activeInHierarchy)
+      if (!inactives[inactiveIndex].gameObject.activeInHierarchy)
       {
         // The index only advances when nothing was removed, since RemoveAt shifts the next entry
         // into this index.
-        ++index1;
+        ++inactiveIndex;
       }
       else
       {
         // A reactivated enemy rejoins the far group due immediately.
-        inactives[index1].lastUpdate = lastUpdateTick;
-        inactives[index1].nextUpdate = lastUpdateTick;
-        farEnemies.Add(inactives[index1]);
-        inactives.RemoveAt(index1);
+        inactives[inactiveIndex].lastUpdate = lastUpdateTick;
+        inactives[inactiveIndex].nextUpdate = lastUpdateTick;
+        farEnemies.Add(inactives[inactiveIndex]);
+        inactives.RemoveAt(inactiveIndex);
       }
     }
   }
