@@ -25,8 +25,7 @@ namespace Game.Tests
             start.startButton = new GameObject("Start");
             start.StartGame();
             start.StartGame();
-            Assert.Single(Object.FindObjectsOfType<LevelLoader>());
-            LevelLoader loader = Object.FindObjectOfType<LevelLoader>();
+            LevelLoader loader = Assert.Single(Object.FindObjectsOfType<LevelLoader>());
             Assert.Equal(GameConstants.LVL_GAME, loader.levelToLoad);
             Assert.True(GameService.loading);
             Assert.False(GameService.controllerManager.enabled);
