@@ -41,7 +41,7 @@ public class AudioManager : MonoBehaviour
         public void OnAwake( AudioTag audioCue, Transform sourceParent, Vector3 localPosition )
         {
             cue         = audioCue;
-            soundVolume = cue.volume;
+            soundVolume = cue != null ? cue.volume : 1f;
             parent      = sourceParent;
             position    = localPosition;
             audioSource = null;
@@ -129,10 +129,9 @@ public class AudioManager : MonoBehaviour
                         go.transform.parent = _instance.sourcePoolParent;
                     }
                 }
-                else
+                else if (_instance.audioSourcePool.Count > 0)
                 {
-                    // Pop throws on an empty stack. Once all maxSources sources are in use, this
-                    // call fails instead of returning null.
+                    // Once all maxSources sources are in use, none is acquired.
                     acquiredSource = _instance.audioSourcePool.Pop();
                 }
 
@@ -372,11 +371,11 @@ public class AudioManager : MonoBehaviour
 
     void Awake()
     {
-        // When a second manager awakes, this destroys the existing component rather than the new
-        // one, and the new one is never registered.
+        // When a second manager awakes, the new component is destroyed and the existing one stays
+        // registered.
         if ( _instance != null && _instance != this )
         {
-            UnityEngine.Object.Destroy( _instance );
+            UnityEngine.Object.Destroy( this );
         }
         else
         {

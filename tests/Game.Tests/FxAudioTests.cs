@@ -155,6 +155,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithEverySourceBusyOrWithoutATagASoundStaysSilentInsteadOfThrowing()
+        {
+            PlayerFixture.Spawn(Vector3.zero);
+            var tag = Tag("Rain");
+            Manager(tag);
+
+            for (int i = 0; i < 5; i++)
+                AudioManager.PlaySound(Clip("drop" + i, 10f), tag, Vector3.zero);
+            Assert.Equal(4, Playing().Count);
+
+            AudioManager.PlaySound(Clip("untagged"), (AudioTag)null, Vector3.zero);
+            Assert.Equal(4, Playing().Count);
+        }
+
+        [Fact]
+        public void ASecondManagerIsRemovedAndTheFirstKeepsPlayingSounds()
+        {
+            PlayerFixture.Spawn(Vector3.zero);
+            var tag = Tag("Steps");
+            var first = Manager(tag);
+            var second = Manager(tag);
+            Step();
+
+            Assert.True(first != null && second == null);
+            Assert.NotNull(AudioManager.PlaySound(Clip("step"), tag, Vector3.zero));
+        }
+
+        [Fact]
         public void WithoutAManagerPlaySoundReturnsNothing()
         {
             Assert.Null(AudioManager.PlaySound(Clip("x"), (AudioTag)null, Vector3.zero));
