@@ -200,6 +200,7 @@ public class BossBattleFinal : MonoBehaviour
             bossDead = true;
             GameAchievements.UnlockTrophy(TrophyIDS.KILL_FINAL_BOSS);
             EndBossFight();
+            return;
         }
 
         //Start Phase1 Action

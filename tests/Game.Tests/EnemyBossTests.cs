@@ -164,6 +164,7 @@ namespace Game.Tests
             Assert.True(boss.endBattle.isPlaying);
             Assert.False(boss.GetComponent<SphereCollider>().enabled);
             Assert.False(boss.battle);
+            Assert.False(boss.earthQuake.isPlaying);
             NoExceptions();
         }
 
