@@ -40,7 +40,7 @@ public class PickableObject : InteractObject, ISaveable
     protected override void OnStartInteraction(Invector.vCharacter character)
     {
         // The reward is granted only on the first pickup; Stat.Hp grants nothing here.
-        if (pickedState == 0)
+        if (pickedState != 1)
         {
             // Mana and Stamina need the interacting character to be a Teseo.
             Teseo player = character as Teseo;

@@ -73,9 +73,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnInactivePickupIsSavedAsMinusOneAndStaysInactiveOnLoad()
+        public void AnInactivePickupIsSavedAsMinusOneStaysInactiveOnLoadAndGrantsItsStatWhenPickedLater()
         {
             var save = SaveFixture.NewSaveManager();
+            var player = PlayerFixture.Spawn(Vector3.zero);
             var orb = Pickup(PickableObject.Stat.Mana);
             orb.gameObject.SetActive(false);
 
@@ -85,6 +86,11 @@ namespace Game.Tests
             orb.gameObject.SetActive(true);
             orb.Load(save.context);
             Assert.False(orb.gameObject.activeSelf);
+
+            int globes = GameController.instance.Progression.LightGlobes;
+            orb.gameObject.SetActive(true);
+            orb.StartInteraction(player);
+            Assert.Equal(globes + 1, GameController.instance.Progression.LightGlobes);
         }
 
         [Theory]
