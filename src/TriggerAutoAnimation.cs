@@ -57,11 +57,13 @@ public class TriggerAutoAnimation : MonoBehaviour
 		
 		if (tags.IsTagInList(other.gameObject))
         {
+            // With every entry already playing the clip there is none to pick.
+            if (System.Array.TrueForAll(animationComponent, a => a.IsPlaying(animationClipName)))
+                return;
             int index;
             do
             {
-                // This loops until it finds an entry that is not playing the clip. It repeats on
-                // the same frame, so the whole pool must not be busy at once.
+                // This loops until it finds an entry that is not playing the clip.
                 index = randomOrder();
             }
             while (animationComponent[index].IsPlaying(animationClipName));
@@ -81,6 +83,8 @@ public class TriggerAutoAnimation : MonoBehaviour
 			
 			if (tags.IsTagInList(other.gameObject))
 			{
+				if (System.Array.TrueForAll(animationComponent, a => a.IsPlaying(animationClipName)))
+					return;
 				int index;
 				do
 				{

@@ -151,11 +151,29 @@ namespace Game.Tests
             return animation;
         }
 
+        // A TriggerAutoAnimation bursting one of its flames at random when the player comes, fading it half a second later.
+        static Animation[] AutoFlames(Vector3 position, int count)
+        {
+            Animation[] flames = null;
+            Engine.Build(() =>
+            {
+                var auto = InteractFixture.Trigger<TriggerAutoAnimation>(position, new Vector3(4f, 4f, 4f));
+                auto.animationComponent = flames = new Animation[count];
+                for (int i = 0; i < count; i++)
+                    flames[i] = Clips("Flame" + i, "Burst", "Fade");
+                auto.animationClipName = "Burst";
+                auto.animationClipNameEnd = "Fade";
+                auto.delayBeforeEnd = 0.5f;
+                auto.tags = InteractFixture.Tags("Player");
+                auto.gameObject.AddComponent<AudioSource>();
+            });
+            return flames;
+        }
+
         [Fact]
         public void LevelUtility_TriggerAnimationsPlayTheirClipsWhenThePlayerComesAndGoes()
         {
             Animation gate = null;
-            Animation[] flames = null;
             Volume<TriggerAnimation>(t =>
             {
                 t.animationComponent = new[] { gate = Clips("Gate", "Raise", "Lower") };
@@ -167,16 +185,7 @@ namespace Game.Tests
                 t.activate = AudioClip.Create("Rumble", 44100, 1, 44100, false);
                 t.gameObject.AddComponent<AudioSource>();
             });
-            Engine.Build(() =>
-            {
-                var auto = InteractFixture.Trigger<TriggerAutoAnimation>(new Vector3(10f, 0f, 0f), new Vector3(4f, 4f, 4f));
-                auto.animationComponent = flames = new[] { Clips("Flame0", "Burst", "Fade"), Clips("Flame1", "Burst", "Fade"), Clips("Flame2", "Burst", "Fade") };
-                auto.animationClipName = "Burst";
-                auto.animationClipNameEnd = "Fade";
-                auto.delayBeforeEnd = 0.5f;
-                auto.tags = InteractFixture.Tags("Player");
-                auto.gameObject.AddComponent<AudioSource>();
-            });
+            Animation[] flames = AutoFlames(new Vector3(10f, 0f, 0f), 3);
             GameObject player = Walker();
 
             player.transform.position = Vector3.zero;
@@ -201,6 +210,22 @@ namespace Game.Tests
             player.transform.position = Away;
             StepSeconds(0.6f);
             Assert.True(flame.IsPlaying("Fade"));
+        }
+
+        [Fact]
+        public void LevelUtility_EnteringAgainWhileTheOnlyAutoAnimationPlaysLeavesItPlaying()
+        {
+            Animation flame = AutoFlames(Vector3.zero, 1)[0];
+            GameObject player = Walker();
+            player.transform.position = Vector3.zero;
+            Step(2);
+            Assert.True(flame.IsPlaying("Burst"));
+
+            player.transform.position = Away;
+            Step(1);
+            player.transform.position = Vector3.zero;
+            Assert.True(System.Threading.Tasks.Task.Run(() => Step(1)).Wait(5000));
+            Assert.True(flame.IsPlaying("Burst"));
         }
 
         static Teleport Portal(string name, Vector3 position, bool on)
