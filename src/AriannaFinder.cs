@@ -131,7 +131,7 @@ public class AriannaFinder : MonoBehaviour
         // sent.
         if (NavMesh.SamplePosition(endPosition, out NavMeshHit hit, Mathf.Max(5f, tolerance), NavMesh.AllAreas))
         {
-            NavMesh.CalculatePath(playerPosition, endPosition, NavMesh.AllAreas, path);
+            NavMesh.CalculatePath(playerPosition, hit.position, NavMesh.AllAreas, path);
         }
         else
         {
