@@ -85,9 +85,7 @@ using UnityEngine;
         /// </summary>
         public float Range(float min, float max)
         {
-            // The result is always a whole number from min to max inclusive, e.g. min 2 and max 5
-            // gives floor(u * 4) + 2, so 2, 3, 4 or 5.
-            var returnvalue = min + Mathf.Floor( RandFloat() * ( max - min + 1 ) );
+            var returnvalue = min + RandFloat() * ( max - min );
             return returnvalue;
         }
 
