@@ -566,7 +566,7 @@ public class AudioManager : MonoBehaviour
                 return null;
             }
 
-            willPlay = CheckRange(audioTag, parent, position);
+            willPlay = audioTag.is2D || CheckRange(audioTag, parent, position);
         }
 
         if ( willPlay )

@@ -115,7 +115,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APrefabSoundPlaysTheClipOfItsOwnSourceAndReturnsToThePrefabPool()
+        public void APrefabSoundPlaysTheClipOfItsOwnSourceReturnsToThePrefabPoolAndWhen2DSkipsTheDistanceCheck()
         {
             PlayerFixture.Spawn(Vector3.zero);
             var tag = Tag("Roar", maxInstances: 2);
@@ -138,6 +138,9 @@ namespace Game.Tests
             Assert.Empty(Playing());
             Assert.NotNull(AudioManager.PlaySound(prefab, tag.tagHash, Vector3.zero));
             Assert.Same(source, Assert.Single(Playing()));
+
+            tag.is2D = true;
+            Assert.NotNull(AudioManager.PlaySound(prefab, tag, new Vector3(100f, 0f, 0f)));
         }
 
         [Fact]
